@@ -1,0 +1,16 @@
+using Modbus.Garlavia.FH950.Sensor;
+
+namespace FH950_Sensor
+{
+    public class FH950ProgramSettings
+    {
+        public FH950ProgramSettings()
+        {
+            LineFrequency = eLineFrequency.Freq50;
+            MedianFilterSize = 0;
+        }
+
+        public eLineFrequency LineFrequency { get; set; }
+        public byte MedianFilterSize { get; set; }
+    }
+}
