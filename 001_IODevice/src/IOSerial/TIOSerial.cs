@@ -515,7 +515,8 @@ namespace IODevice.IOSerial
                         // non-zero.
                         while ((_SerialPort.Connected) && (ReturnBytes < uiBytes))
                         {
-                            data[ReturnBytes++] = _SerialPort.ReadByte();
+                            data[ReturnBytes] = _SerialPort.ReadByte();
+                            ReturnBytes++;
                         }
                     }
                     catch

@@ -212,11 +212,19 @@ namespace IODevice.IOSerial.DotNetSerial
         {
             get
             {
-                return m_SerialPort.DiscardNull;
+                // Mono's SerialPort leaves DiscardNull unimplemented and always keeps null bytes.
+                try
+                {
+                    return m_SerialPort.DiscardNull;
+                }
+                catch (NotImplementedException)
+                {
+                    return false;
+                }
             }
             set
             {
-                if (value != m_SerialPort.DiscardNull)
+                if (value != DiscardNull)
                 {
                     Close();
                     m_SerialPort.DiscardNull = value;
@@ -361,7 +369,8 @@ namespace IODevice.IOSerial.DotNetSerial
                 {
                     while (m_SerialPort.IsOpen && (index < len))
                     {
-                        data[index++] = (byte)m_SerialPort.ReadByte();
+                        data[index] = (byte)m_SerialPort.ReadByte();
+                        index++;
                     }
                 }
                 catch { }
