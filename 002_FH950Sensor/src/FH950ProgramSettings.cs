@@ -6,7 +6,7 @@ namespace FH950_Sensor
     {
         public FH950ProgramSettings()
         {
-            LineFrequency = eLineFrequency.Freq50;
+            LineFrequency = eLineFrequency.Line50Hz;
             MedianFilterSize = 0;
         }
 

@@ -139,15 +139,15 @@ namespace FH950_Sensor.EventLog
             lock (m_Owner.ModbusCommLock)
             {
                 errCode = m_Owner.ModbusComm.FH950SensorModbusMaster.RunProgramSequence((UInt16)m_Owner.ModbusAddress, NBLProgramSequenceCodes.EraseEventLog.Code, NBLProgramSequenceCodes.EraseEventLog.Param_Start, 5000, out result, false);
-                if (errCode == ModbusErrors.ModbusErrorCodes.Success)
+                if (errCode == ModbusErrors.ModbusErrorCodes.NoError)
                 {
                     tickEnd = Environment.TickCount + 30000;
                     while ((tickEnd > Environment.TickCount) && (result == NBLProgramSequenceCodes.EraseEventLog.Result_InProgress))
                     {
                         Thread.Sleep(1000);
                         errCode = m_Owner.ModbusComm.FH950SensorModbusMaster.RunProgramSequence((UInt16)m_Owner.ModbusAddress, NBLProgramSequenceCodes.EraseEventLog.Code, NBLProgramSequenceCodes.EraseEventLog.Param_GetStatus, 5000, out result, false);
-                        if (errCode != ModbusErrors.ModbusErrorCodes.Success)
-                            result = NBLProgramSequenceCodes.EraseDataLog.Result_InProgress;
+                        if (errCode != ModbusErrors.ModbusErrorCodes.NoError)
+                            result = NBLProgramSequenceCodes.EraseEventLog.Result_InProgress;
                     }
                 }
 
@@ -311,7 +311,7 @@ namespace FH950_Sensor.EventLog
             try
             {
                 UseWaitCursor = true;
-                if (result.errCode != ModbusErrors.ModbusErrorCodes.Success)
+                if (result.errCode != ModbusErrors.ModbusErrorCodes.NoError)
                 {
                     EventLogToInterface(null);
                     MessageBox.Show(string.Format("Read event log failed.\r\n{0}", ModbusErrors.CodeToString(result.errCode)), "Event Log");

@@ -368,7 +368,7 @@ namespace FH950_Sensor.FirmwareUpdate
         // skips the first 14 bytes, then sends to the sensor.
         private Modbus.ModbusErrors.ModbusErrorCodes WriteFlashFile(string fileName)
         {
-            Modbus.ModbusErrors.ModbusErrorCodes errCode = Modbus.ModbusErrors.ModbusErrorCodes.UnknownModbusError;
+            Modbus.ModbusErrors.ModbusErrorCodes errCode = Modbus.ModbusErrors.ModbusErrorCodes.UnknownErrorCode;
 
             byte[] data;
             using (FileStream fs = new FileStream(fileName, FileMode.Open, FileAccess.Read))
@@ -424,7 +424,7 @@ namespace FH950_Sensor.FirmwareUpdate
         // returns NoError if the version matches
         private Modbus.ModbusErrors.ModbusErrorCodes CheckFirmVer(float flashedVersion)
         {
-            Modbus.ModbusErrors.ModbusErrorCodes errCode = Modbus.ModbusErrors.ModbusErrorCodes.UnknownModbusError;
+            Modbus.ModbusErrors.ModbusErrorCodes errCode = Modbus.ModbusErrors.ModbusErrorCodes.UnknownErrorCode;
             try
             {
                 this.UseWaitCursor = true;
@@ -455,7 +455,7 @@ namespace FH950_Sensor.FirmwareUpdate
                 {
                     float fwv = (float)holdingReg / 100.0f;
                     if (Math.Abs(flashedVersion - fwv) > .009)   // version doesn't match
-                        errCode = Modbus.ModbusErrors.ModbusErrorCodes.UnknownModbusError;
+                        errCode = Modbus.ModbusErrors.ModbusErrorCodes.UnknownErrorCode;
                 }
             }
             catch { }

@@ -1,9 +1,8 @@
 using System;
 using System.Windows.Forms;
 
-using Modbus.Data.Garlavia.FH900;
 
-using Modbus.Garlavia.FH950;
+using Sensor = Modbus.Garlavia.FH950.Sensor;
 
 namespace FH950_Sensor.Programming
 {
@@ -181,7 +180,7 @@ namespace FH950_Sensor.Programming
                     }
                 }   // End lock.
 
-                if (responseCode != Modbus.ModbusErrors.ModbusErrorCodes.Success)
+                if (responseCode != Modbus.ModbusErrors.ModbusErrorCodes.NoError)
                 {
                     MessageBox.Show("Read program failed.", "Read Sensor Program");
                     return;
@@ -249,7 +248,7 @@ namespace FH950_Sensor.Programming
                     }
                 }   // End lock.
 
-                if (responseCode != Modbus.ModbusErrors.ModbusErrorCodes.Success)
+                if (responseCode != Modbus.ModbusErrors.ModbusErrorCodes.NoError)
                 {
                     MessageBox.Show("Write program failed.", "Write Sensor Program");
                     return;

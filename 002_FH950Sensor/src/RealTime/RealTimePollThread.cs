@@ -1,7 +1,7 @@
 using System;
 using System.Threading;
 using Modbus.Garlavia.FH950.Sensor;
-using RealtimeCommon;
+using static FH950_Sensor.RealTime.RealtimeCommon;
 
 namespace FH950_Sensor.RealTime
 {
@@ -189,7 +189,7 @@ namespace FH950_Sensor.RealTime
                             }
 
                             // read the data - assume it all gets read ok
-                            if (m_Owner.ModbusComm.FH950SensorModbusMaster.ReadHoldingRegisters((ushort)m_Owner.ModbusAddress, 40027, 55, ref arData) == Modbus.ModbusErrors.ModbusErrorCodes.ERR_NONE)
+                            if (m_Owner.ModbusComm.FH950SensorModbusMaster.ReadHoldingRegisters((ushort)m_Owner.ModbusAddress, 40027, 55, ref arData) == Modbus.ModbusErrors.ModbusErrorCodes.NoError)
                             {
                                 readSuccessful = true;
                             }

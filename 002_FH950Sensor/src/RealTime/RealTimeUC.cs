@@ -10,7 +10,7 @@ using Modbus;
 using Modbus.Garlavia;
 using Modbus.Garlavia.FH950.Sensor;
 using Modbus.Garlavia.FH950.Sensor.Calibration;
-using RealtimeCommon;
+using static FH950_Sensor.RealTime.RealtimeCommon;
 
 namespace FH950_Sensor.RealTime
 {
@@ -564,10 +564,10 @@ namespace FH950_Sensor.RealTime
                     case (16):
                         switch (curData.LineFrequency)
                         {
-                            case (eLineFrequency.Hz50):
+                            case (eLineFrequency.Line50Hz):
                                 m_RTDataStrings[i] = "50Hz";
                                 break;
-                            case (eLineFrequency.Hz60):
+                            case (eLineFrequency.Line60Hz):
                                 m_RTDataStrings[i] = "60Hz";
                                 break;
                         }
@@ -729,10 +729,10 @@ namespace FH950_Sensor.RealTime
                         {
                             switch (arData[0].LineFrequency)
                             {
-                                case (eLineFrequency.Hz50):
+                                case (eLineFrequency.Line50Hz):
                                     m_RTDataStrings[16] = "50Hz";
                                     break;
-                                case (eLineFrequency.Hz60):
+                                case (eLineFrequency.Line60Hz):
                                     m_RTDataStrings[16] = "60Hz";
                                     break;
                             }
@@ -790,10 +790,10 @@ namespace FH950_Sensor.RealTime
                 m_RTDataStrings[10] = data.LevelADC24.ToString("D");
                 switch (data.LineFrequency)
                 {
-                    case (eLineFrequency.Hz50):
+                    case (eLineFrequency.Line50Hz):
                         m_RTDataStrings[16] = "50Hz";
                         break;
-                    case (eLineFrequency.Hz60):
+                    case (eLineFrequency.Line60Hz):
                         m_RTDataStrings[16] = "60Hz";
                         break;
                     default:

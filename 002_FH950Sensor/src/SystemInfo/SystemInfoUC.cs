@@ -257,7 +257,7 @@ namespace FH950_Sensor.SystemInfo
                 m_Owner.SetFooterText("Writing System Information");
 
                 ModbusErrors.ModbusErrorCodes err = this.WriteSettings(serial, (byte)model, reversedCoil);
-                if (err != ModbusErrors.ModbusErrorCodes.Ok)
+                if (err != ModbusErrors.ModbusErrorCodes.NoError)
                 {
                     MessageBox.Show("Write failed.", "Write System Information");
                 }
@@ -321,7 +321,7 @@ namespace FH950_Sensor.SystemInfo
                     }
                 }
 
-                if (err != ModbusErrors.ModbusErrorCodes.Ok)
+                if (err != ModbusErrors.ModbusErrorCodes.NoError)
                 {
                     MessageBox.Show("Sensor clock write failed.", "Write Sensor Clock");
                 }
@@ -360,17 +360,17 @@ namespace FH950_Sensor.SystemInfo
                         5000,
                         out progResult);
 
-                if (err == ModbusErrors.ModbusErrorCodes.Ok
+                if (err == ModbusErrors.ModbusErrorCodes.NoError
                         && progResult == ProgramSequenceCodes.EnableSerialNumberWrites.Result_Successful)
                 {
                     // Now write the serial.
-                    if (err == ModbusErrors.ModbusErrorCodes.Ok)
+                    if (err == ModbusErrors.ModbusErrorCodes.NoError)
                     {
                         err = this.WriteSerial(serial);
                     }
 
                     // Type of sensor register.
-                    if (err == ModbusErrors.ModbusErrorCodes.Ok)
+                    if (err == ModbusErrors.ModbusErrorCodes.NoError)
                     {
                         err = ((ModbusMaster)m_Owner.ModbusComm.FH950SensorModbusMaster).WriteUInt8(
                                 (ushort)m_Owner.ModbusAddress,
@@ -379,7 +379,7 @@ namespace FH950_Sensor.SystemInfo
                     }
 
                     // Rotation direction register.
-                    if (err == ModbusErrors.ModbusErrorCodes.Ok)
+                    if (err == ModbusErrors.ModbusErrorCodes.NoError)
                     {
                         err = ((ModbusMaster)m_Owner.ModbusComm.FH950SensorModbusMaster).WriteUInt8(
                                 (ushort)m_Owner.ModbusAddress,
