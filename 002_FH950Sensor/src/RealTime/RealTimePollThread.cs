@@ -173,6 +173,9 @@ namespace FH950_Sensor.RealTime
                 {
                     UInt32 modbusReadTime = (uint)Environment.TickCount;
 
+                    // Each reading gets its own object: the page queues and averages them.
+                    m_Data = new FH950RealTimeData();
+
                     if (OnDataEvent != null)
                     {
                         bool readSuccessful = false;
