@@ -11,14 +11,25 @@
  * - Program sequence: code and parameter are written together (function 16), which sets the
  *   result register to 0 (Result_Pending); the result register is then read until it is not 0 or
  *   the caller's timeout has passed. A sequence the instrument does not know is refused with
- *   exception 3.
+ *   exception 3. Codes: 0x0101 enables serial number writes (result 1 done, 2 not allowed) and
+ *   0x0102 disables them again; 0x0201 erases the event log (parameter 1 starts, 2 asks; result 3
+ *   while in progress, 1 when done).
  * - Files (FileID) move with Read/Write File Record (functions 20 and 21, reference type 6),
  *   file number = FileID. Record 0 is the header: two registers holding the file length in
  *   bytes. Data follows in records 1, 2, ... of 120 registers (240 bytes) each, the last one
  *   shorter and padded to whole registers. Writing the header starts a new file of that length
  *   (for AppFlash it erases the flash); the instrument acts on the file once its last byte is
  *   written (for AppFlash it checks the image and reboots).
- * - Event log file: 16-byte records, see TEventLog.
+ * - Event log file: 16-byte records, little endian: time (UInt32, clock seconds), record type
+ *   (UInt16), two data words (UInt32 each) and a checksum (UInt16, the sum of the first 14
+ *   bytes). Types: 1 power up (app, boot version), 2 clock set (old, new time), 3 program changed
+ *   (register, value), 4 serial number written (its first four bytes, last two), 5 firmware
+ *   updated (old, new version), 6 event log erased.
+ * - FH950 calibration file, little endian: body format (UInt16), calibration time (UInt32, clock
+ *   seconds), level calibration valid (byte), level gain terms 1-3 and offset terms 1-3 (Single
+ *   each), velocity calibration valid (byte), velocity table size (UInt16), that many points of
+ *   target fps and measured counts (Single each), and a checksum (UInt16, the sum of every byte
+ *   before it).
  *
  * The trailing bool of the file, sequence and clock calls is debug: when true, every request and
  * answer of the call is written to System.Diagnostics.Trace as hex.

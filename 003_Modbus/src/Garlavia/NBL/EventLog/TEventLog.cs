@@ -1,8 +1,7 @@
 /*
- * Parses an instrument's event log file. The file is a run of 16-byte records, all values little
- * endian: time (UInt32, seconds since 2000-01-01), record type (UInt16), two data words (UInt32
- * each) and a checksum (UInt16, the sum of the first 14 bytes). A record whose checksum does not
- * match is damaged: its offset is kept and parsing goes on with the next record.
+ * Parses an instrument's event log file, a run of 16-byte records (format at the top of
+ * ModbusGarlaviaMaster). A record whose checksum does not match is damaged: its offset is kept
+ * and parsing goes on with the next record.
  */
 using System;
 using System.Collections.Generic;

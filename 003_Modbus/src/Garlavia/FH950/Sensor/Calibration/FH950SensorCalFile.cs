@@ -1,9 +1,6 @@
 /*
- * The FH950 sensor's calibration file. Layout, all values little endian: body format (UInt16),
- * calibration time (UInt32, seconds since 2000-01-01), level calibration valid (byte), level gain
- * terms 1-3 and level offset terms 1-3 (Single each), velocity calibration valid (byte), velocity
- * table size (UInt16), that many points of target velocity in fps and measured counts (Single
- * each), and last a checksum (UInt16, the sum of every byte before it).
+ * The FH950 sensor's calibration file (format at the top of ModbusGarlaviaMaster): level and
+ * velocity calibration, with a checksum over the whole file.
  */
 using System;
 using System.Collections.Generic;
