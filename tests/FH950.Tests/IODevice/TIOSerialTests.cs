@@ -98,6 +98,22 @@ namespace FH950.Tests.IODevice
         }
 
         [Fact]
+        public void AnAddedLinkJoinsThePortList()
+        {
+            using (TIOSerial serial = new TIOSerial())
+            {
+                ManualResetEvent listChanged = new ManualResetEvent(false);
+                serial.OnPortListChangedEvent += (s, e) => listChanged.Set();
+                Assert.DoesNotContain(serial.PortList, p => p.PortName == SerialLink.DefaultDevice);
+                using (SerialLink link = new SerialLink())
+                {
+                    Assert.True(listChanged.WaitOne(7000), "no arrival event");
+                    Assert.Contains(serial.PortList, p => p.PortName == link.Device && p.IsUSBSER);
+                }
+            }
+        }
+
+        [Fact]
         public void OpenRefusesAPortThatIsNotListed()
         {
             using (TIOSerial serial = new TIOSerial())
