@@ -216,7 +216,7 @@ namespace Modbus
         /// <summary>
         /// Counts a call refused before anything was sent.
         /// </summary>
-        private ModbusErrors.ModbusErrorCodes Count(ModbusErrors.ModbusErrorCodes code)
+        protected ModbusErrors.ModbusErrorCodes Count(ModbusErrors.ModbusErrorCodes code)
         {
             TotalCommandCount++;
             return Fail(code);

@@ -114,7 +114,7 @@ namespace Modbus.Garlavia
         public ModbusErrors.ModbusErrorCodes WriteTime(ushort address, ushort register, bool debug, DateTime time)
         {
             if (time < ClockEpoch)
-                return Fail(ModbusErrors.ModbusErrorCodes._3_IllegalDataValue);
+                return Count(ModbusErrors.ModbusErrorCodes._3_IllegalDataValue);
             uint seconds = (uint)(time - ClockEpoch).TotalSeconds;
             return PresetMultipleRegisters(address, register, 2, new ushort[] { (ushort)seconds, (ushort)(seconds >> 16) }, debug);
         }
