@@ -9,7 +9,7 @@ SENSOR=stubs/FH950Simulator/bin/Debug/net48/FH950Simulator.exe
 if [ ! -f "$APP" ] || [ ! -f "$SENSOR" ] || [ ! -f stubs/lib/ptyshim.so ]; then
     dotnet build FH950Sensor.slnx || exit 1
 fi
-export LD_PRELOAD="$PWD/stubs/lib/ptyshim.so" MONO_IOMAP=all PATH="$PWD/stubs/bin:$PATH"
+export LD_PRELOAD="$PWD/stubs/lib/ptyshim.so" MONO_IOMAP=all
 
 stubs/seriallink.sh /dev/ttyUSB0 /tmp/fh950-sensor &
 LINK=$!

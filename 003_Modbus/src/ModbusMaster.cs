@@ -169,8 +169,9 @@ namespace Modbus
                 return Fail(ModbusErrors.ModbusErrorCodes.PortNotOpen);
 
             // Address, function and the third byte tell how long the rest is: an exception code
-            // and the CRC, a byte count and that many bytes, or a fixed four-byte echo.
-            byte[] frame = new byte[256];
+            // and the CRC, a byte count and that many bytes, or a fixed four-byte echo. The longest
+            // is a byte count of 255: five bytes around it.
+            byte[] frame = new byte[5 + 255];
             uint got = m_Device.Read(ref frame, 3);
             int length;
             if (got == 3 && (frame[1] & 0x80) != 0)

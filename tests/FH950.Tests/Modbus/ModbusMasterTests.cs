@@ -106,7 +106,7 @@ namespace FH950.Tests.Modbus
         }
 
         [Fact]
-        public void RejectsAnAnswerWithABadCrc()
+        public void RejectsDamagedAnswers()
         {
             using (SerialLink link = new SerialLink("/dev/ttyUSB3", "/tmp/fh950-test-crc"))
             using (SerialPort peer = link.OpenPeer())
@@ -116,19 +116,23 @@ namespace FH950.Tests.Modbus
                 comm.SerialParity = global::IODevice.IOSerial.eParity.Even;
                 comm.ReadTimeout = 500;
                 Assert.True(comm.SerialOpen());
+                // A bad CRC, then a damaged byte count (0xFE) that promises more than ever comes.
+                byte[] badCrc = { 1, 3, 2, 0x12, 0x34, 0, 0 };
+                ushort crc = ModbusMaster.Crc16(badCrc, 5);
+                badCrc[5] = (byte)crc;
+                badCrc[6] = (byte)((crc >> 8) ^ 0x01);
                 Task answer = Task.Run(() =>
                 {
-                    byte[] request = new byte[8];
-                    for (int i = 0; i < 8; i++)
-                        request[i] = (byte)peer.ReadByte();
-                    byte[] frame = { 1, 3, 2, 0x12, 0x34, 0, 0 };
-                    ushort crc = ModbusMaster.Crc16(frame, 5);
-                    frame[5] = (byte)crc;
-                    frame[6] = (byte)((crc >> 8) ^ 0x01);
-                    peer.Write(frame, 0, frame.Length);
+                    foreach (byte[] frame in new[] { badCrc, new byte[] { 1, 3, 0xFE, 0x12, 0x34 } })
+                    {
+                        for (int i = 0; i < 8; i++)
+                            peer.ReadByte();
+                        peer.Write(frame, 0, frame.Length);
+                    }
                 });
                 ushort value;
                 Assert.Equal(Codes.CrcError, comm.FH950SensorModbusMaster.ReadUInt16(1, 40001, out value));
+                Assert.Equal(Codes.NoResponse, comm.FH950SensorModbusMaster.ReadUInt16(1, 40001, out value));
                 answer.Wait();
             }
         }
