@@ -141,7 +141,8 @@ namespace Modbus.Garlavia
             ModbusErrors.ModbusErrorCodes err = ReadFileRecord(address, fileID, 0, 2, debug, out header);
             if (err != ModbusErrors.ModbusErrorCodes.NoError)
                 return err;
-            uint length = (uint)(header[0] << 8 | header[1] | header[2] << 24 | header[3] << 16);
+            ushort[] words = BytesToWords(header, 0, 2);
+            uint length = (uint)(words[0] | words[1] << 16);
 
             uint done = 0;
             ushort record = 1;
@@ -174,7 +175,7 @@ namespace Modbus.Garlavia
             DoXferProgress(FileTransferState.SendingEraseFlash, 0, (ulong)content.Length);
             uint length = (uint)content.Length;
             ModbusErrors.ModbusErrorCodes err = WriteFileRecord(address, fileID, 0,
-                new byte[] { (byte)(length >> 8), (byte)length, (byte)(length >> 24), (byte)(length >> 16) }, debug);
+                WordsToBytes(new ushort[] { (ushort)length, (ushort)(length >> 16) }), debug);
 
             ushort record = 1;
             for (int done = 0; done < content.Length && err == ModbusErrors.ModbusErrorCodes.NoError; done += FileRecordBytes)
