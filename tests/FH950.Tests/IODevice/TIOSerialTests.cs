@@ -26,14 +26,10 @@ namespace FH950.Tests.IODevice
         public void TransfersBytesBothWaysOverTheLink()
         {
             using (SerialLink link = new SerialLink())
-            using (TIOSerial serial = new TIOSerial())
+            using (TIOSerial serial = OpenSerial(link.Device))
             using (SerialPort peer = link.OpenPeer())
             {
                 Assert.Contains(serial.PortList, p => p.PortName == link.Device && p.IsUSBSER);
-                serial.SerialPortName = link.Device;
-                serial.SerialParity = eParity.Even;
-                serial.ReadTimeout = 300;
-                Assert.True(serial.SerialOpen());
 
                 List<string> events = new List<string>();
                 serial.OnCommTransmitEvent += (s, n, d) => events.Add("TX " + n + " " + d);
