@@ -29,6 +29,7 @@ typedef void *HANDLE;
 #define ERROR_INSUFFICIENT_BUFFER 122
 #define ERROR_NO_MORE_ITEMS 259
 #define ERROR_INVALID_DATA 13
+#define ERROR_INVALID_PARAMETER 87
 #define PURGE_TXCLEAR 0x0004
 #define PURGE_RXCLEAR 0x0008
 #define SPDRP_DEVICEDESC 0x00
@@ -46,6 +47,14 @@ typedef struct
     DWORD ReadIntervalTimeout, ReadTotalTimeoutMultiplier, ReadTotalTimeoutConstant;
     DWORD WriteTotalTimeoutMultiplier, WriteTotalTimeoutConstant;
 } COMMTIMEOUTS;
+
+typedef struct
+{
+    DWORD DCBlength, BaudRate, Flags;
+    uint16_t wReserved, XonLim, XoffLim;
+    uint8_t ByteSize, Parity, StopBits, XonChar, XoffChar, ErrorChar, EofChar, EvtChar;
+    uint16_t wReserved1;
+} DCB;
 
 typedef struct { DWORD cbSize; GUID ClassGuid; DWORD DevInst; void *Reserved; } SP_DEVINFO_DATA;
 
@@ -144,6 +153,68 @@ BOOL SetCommTimeouts(HANDLE h, const COMMTIMEOUTS *ct)
         return 0;
     }
     timeouts[fd] = *ct;
+    return 1;
+}
+
+/* The line settings of the terminal behind the handle: speed, character size, parity (none, odd,
+   even, mark, space) and stop bits (one or two; one and a half counts as two). */
+static const struct { DWORD baud; speed_t speed; } speeds[] = {
+    { 300, B300 }, { 600, B600 }, { 1200, B1200 }, { 2400, B2400 }, { 4800, B4800 }, { 9600, B9600 },
+    { 19200, B19200 }, { 38400, B38400 }, { 57600, B57600 }, { 115200, B115200 }
+};
+
+BOOL GetCommState(HANDLE h, DCB *dcb)
+{
+    int fd = fd_of(h);
+    struct termios t;
+    size_t i;
+
+    if (fd < 0 || tcgetattr(fd, &t) != 0)
+    {
+        errno = ERROR_INVALID_HANDLE;
+        return 0;
+    }
+    dcb->BaudRate = 0;
+    for (i = 0; i < sizeof(speeds) / sizeof(speeds[0]); i++)
+        if (speeds[i].speed == cfgetospeed(&t))
+            dcb->BaudRate = speeds[i].baud;
+    dcb->ByteSize = (t.c_cflag & CSIZE) == CS5 ? 5 : (t.c_cflag & CSIZE) == CS6 ? 6 : (t.c_cflag & CSIZE) == CS7 ? 7 : 8;
+    dcb->Parity = !(t.c_cflag & PARENB) ? 0 : (t.c_cflag & CMSPAR) ? ((t.c_cflag & PARODD) ? 3 : 4) : ((t.c_cflag & PARODD) ? 1 : 2);
+    dcb->StopBits = (t.c_cflag & CSTOPB) ? 2 : 0;
+    return 1;
+}
+
+BOOL SetCommState(HANDLE h, const DCB *dcb)
+{
+    static const tcflag_t sizes[] = { CS5, CS6, CS7, CS8 };
+    static const tcflag_t parities[] = { 0, PARENB | PARODD, PARENB, PARENB | PARODD | CMSPAR, PARENB | CMSPAR };
+    int fd = fd_of(h);
+    struct termios t;
+    size_t i;
+    speed_t speed = B0;
+
+    if (fd < 0 || tcgetattr(fd, &t) != 0)
+    {
+        errno = ERROR_INVALID_HANDLE;
+        return 0;
+    }
+    for (i = 0; i < sizeof(speeds) / sizeof(speeds[0]); i++)
+        if (speeds[i].baud == dcb->BaudRate)
+            speed = speeds[i].speed;
+    if (speed == B0 || dcb->ByteSize < 5 || dcb->ByteSize > 8 || dcb->Parity > 4 || dcb->StopBits > 2)
+    {
+        errno = ERROR_INVALID_PARAMETER;
+        return 0;
+    }
+    cfsetispeed(&t, speed);
+    cfsetospeed(&t, speed);
+    t.c_cflag &= ~(CSIZE | PARENB | PARODD | CMSPAR | CSTOPB);
+    t.c_cflag |= sizes[dcb->ByteSize - 5] | parities[dcb->Parity] | (dcb->StopBits ? CSTOPB : 0);
+    if (tcsetattr(fd, TCSANOW, &t) != 0)
+    {
+        errno = ERROR_INVALID_PARAMETER;
+        return 0;
+    }
     return 1;
 }
 
@@ -348,4 +419,14 @@ HANDLE RegisterDeviceNotificationW(HANDLE recipient, const void *filter, DWORD f
         return NULL;
     }
     return recipient;
+}
+
+BOOL UnregisterDeviceNotification(HANDLE handle)
+{
+    if (!handle)
+    {
+        errno = ERROR_INVALID_HANDLE;
+        return 0;
+    }
+    return 1;
 }

@@ -141,8 +141,9 @@ namespace IODevice
                     {
                         // The offset skips what earlier partial sends delivered, so a retry
                         // continues where the last one stopped.
-                        uiRes += (UInt32)m_Socket.Send(data, (int)uiRes, (int)(uiBytes - uiRes), m_WriteSocketFlags);
-                        if (uiRes > 0)
+                        int sent = m_Socket.Send(data, (int)uiRes, (int)(uiBytes - uiRes), m_WriteSocketFlags);
+                        uiRes += (UInt32)sent;
+                        if (sent > 0)
                             timeOut = m_Socket.SendTimeout + Environment.TickCount;
                     }
                     catch { }
@@ -270,7 +271,7 @@ namespace IODevice
             UInt32 uiRes = Read(ref buffer, uiBytes);
 
             if (uiRes > 0)
-                data = Encoding.UTF8.GetString(buffer);
+                data = Encoding.UTF8.GetString(buffer, 0, (int)uiRes);
             else
                 data = "";
             return (uiRes);

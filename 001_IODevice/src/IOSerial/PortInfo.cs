@@ -24,7 +24,7 @@ namespace IODevice.IOSerial
 
         /// <summary>
         /// Parses the digits after the first "COM". "COM12" gives 12, and a name without "COM"
-        /// gives 0.
+        /// or without digits after it gives 0.
         /// </summary>
         public int GetPortNum()
         {
@@ -33,7 +33,7 @@ namespace IODevice.IOSerial
 
             if (iLoc >= 0)
             {
-                iPortNum = Convert.ToInt32(PortName.Substring(iLoc + 3));
+                Int32.TryParse(System.Text.RegularExpressions.Regex.Match(PortName.Substring(iLoc + 3), @"^\d*").Value, out iPortNum);
             }
 
             return iPortNum;

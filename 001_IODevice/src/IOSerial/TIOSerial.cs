@@ -81,13 +81,17 @@ namespace IODevice.IOSerial
         }
 
         /// <summary>
-        /// Only the port monitor is released here, and an open serial port is left as it is. The
-        /// flag makes a second call do nothing.
+        /// An open serial port is closed on Dispose, and the port monitor is released. The flag
+        /// makes a second call do nothing.
         /// </summary>
         protected virtual void Dispose(bool disposing)
         {
             if (!_disposed)
             {
+                if (disposing)
+                {
+                    SerialClose();
+                }
                 _portMonitor.Dispose();
                 _disposed = true;
             }
@@ -375,13 +379,13 @@ namespace IODevice.IOSerial
             if (Connected)
             {
 
-                // Each pass writes the whole buffer again and adds its count to the running total.
+                // Each pass writes the bytes not yet sent and adds its count to the running total.
                 // The loop stops once the total reaches uiBytes, on disconnect, or after
                 // _NumRetries extra passes; with _NumRetries 0 there is exactly one write.
-                byte iRetries = 0;
+                int iRetries = 0;
                 do
                 {
-                    ReturnBytes += _SerialPort.Write(data, uiBytes);
+                    ReturnBytes += _SerialPort.Write(data.Skip((int)ReturnBytes).ToArray(), uiBytes - ReturnBytes);
 
                     if (!_SerialPort.Connected)
                         break;
@@ -423,7 +427,7 @@ namespace IODevice.IOSerial
             // method returns.
             List<Byte> Data = new List<Byte>();
 
-            byte iRetries = 0;
+            int iRetries = 0;
             do
             {
                 try
@@ -505,7 +509,7 @@ namespace IODevice.IOSerial
             if ((uiBytes > 0) && (data.Length >= uiBytes))
             {
 
-                byte iRetries = 0;
+                int iRetries = 0;
                 do
                 {
                     try
@@ -584,7 +588,7 @@ namespace IODevice.IOSerial
             UInt32 ReturnBytes = 0;
             StringBuilder value = new StringBuilder();
 
-            byte iRetries = 0;
+            int iRetries = 0;
             do
             {
                 try
@@ -645,7 +649,7 @@ namespace IODevice.IOSerial
             // nothing, data becomes an empty array rather than null.
             List<Byte> local = new List<Byte>();
 
-            byte iRetries = 0;
+            int iRetries = 0;
             do
             {
                 try

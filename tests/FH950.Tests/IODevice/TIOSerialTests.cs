@@ -4,7 +4,9 @@ using System.IO.Ports;
 using System.Linq;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using IODevice.IOSerial;
+using IODevice.IOSerial.DotNetSerial;
 using IODevice.IOSerial.VPortMonitor;
 using Xunit;
 
@@ -70,6 +72,30 @@ namespace FH950.Tests.IODevice
                 byte[] buf = new byte[2];
                 Assert.Equal(0u, serial.Read(ref buf, 2));
                 Assert.Null(serial.ReadAllBytes());
+
+                // The most retries the byte allows still end.
+                serial.ReadTimeout = 1;
+                serial.NumRetries = 255;
+                Assert.True(serial.SerialOpen());
+                Assert.True(Task.Run(() => serial.ReadAllBytes()).Wait(10000), "read with 255 retries did not end");
+
+                serial.Dispose();
+                Assert.False(serial.Connected);
+            }
+        }
+
+        [Fact]
+        public void ReassigningAnInfiniteTimeoutKeepsThePortOpen()
+        {
+            using (SerialLink link = new SerialLink())
+            {
+                DotNetSerialPort port = new DotNetSerialPort();
+                port.PortName = link.Device;
+                port.ReadTimeout = uint.MaxValue;
+                Assert.True(port.Open());
+                port.ReadTimeout = port.ReadTimeout;
+                Assert.True(port.Connected);
+                port.Close();
             }
         }
 

@@ -53,8 +53,13 @@ namespace FH950.Tests.IODevice
             Assert.Equal("line\n", line);
             Assert.Equal(new byte[] { (byte)'n', (byte)'e', (byte)'x', (byte)'t' }, m_Device.ReadAllBytes());
 
+            m_Peer.Send(Encoding.ASCII.GetBytes("xy"));
+            string text;
+            Assert.Equal(2u, m_Device.Read(out text, 4));
+            Assert.Equal("xy", text);
+
             Assert.Equal(3u, m_Device.BytesTX);
-            Assert.Equal(15u, m_Device.BytesRX);
+            Assert.Equal(17u, m_Device.BytesRX);
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO.Ports;
 using System.Linq;
 using System.Reflection;
@@ -24,7 +25,11 @@ namespace FH950.Tests.IODevice
             {
                 port.PortName = "COM1";
                 port.ReadTimeout = 200;
+                port.BaudRate = 9600;
+                port.DataBits = 8;
                 Assert.True(port.Open());
+                Process stty = Process.Start(new ProcessStartInfo("stty", "-F " + link.Device) { UseShellExecute = false, RedirectStandardOutput = true });
+                Assert.Contains("speed 9600 baud", stty.StandardOutput.ReadToEnd());
 
                 Assert.Equal(3u, port.Write(new byte[] { 0x0A, 0x00, 0xFF }, 3));
                 Assert.Equal(new[] { 0x0A, 0x00, 0xFF }, new[] { peer.ReadByte(), peer.ReadByte(), peer.ReadByte() });
@@ -88,6 +93,8 @@ namespace FH950.Tests.IODevice
 
                 SendDeviceChange(monitor, Win32Imports.DBT_DEVICEARRIVAL);
                 monitor.Start();
+                // A device with no Enum key in the registry is no serial port.
+                SendDeviceChange(monitor, Win32Imports.DBT_DEVICEARRIVAL, @"\\?\USB#VID_0403&PID_6001#NOKEY#{a5dcbf10-6530-11d2-901f-00c04fb951ed}");
                 SendDeviceChange(monitor, Win32Imports.DBT_DEVICEARRIVAL);
                 SendDeviceChange(monitor, Win32Imports.DBT_DEVICEREMOVECOMPLETE);
                 monitor.Stop();
@@ -101,14 +108,15 @@ namespace FH950.Tests.IODevice
         /// Plays Windows' part: a WM_DEVICECHANGE for a USB device interface, handed to the
         /// monitor's message window.
         /// </summary>
-        private static void SendDeviceChange(WndProcVPortMonitor monitor, int change)
+        private static void SendDeviceChange(WndProcVPortMonitor monitor, int change,
+            string name = @"\\?\USB#VID_0403&PID_6001#FT0001#{a5dcbf10-6530-11d2-901f-00c04fb951ed}")
         {
             MessageWindow window = (MessageWindow)typeof(WndProcVPortMonitor)
                 .GetField("_messageWindow", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(monitor);
             DEV_BROADCAST_DEVICEINTERFACE di = new DEV_BROADCAST_DEVICEINTERFACE();
             di.dbcc_size = Marshal.SizeOf(di);
             di.dbcc_devicetype = Win32Imports.DBT_DEVTYP_DEVICEINTERFACE;
-            di.dbcc_name = @"\\?\USB#VID_0403&PID_6001#FT0001#{a5dcbf10-6530-11d2-901f-00c04fb951ed}";
+            di.dbcc_name = name;
             IntPtr buffer = Marshal.AllocHGlobal(di.dbcc_size);
             try
             {

@@ -245,12 +245,13 @@ namespace IODevice.IOSerial.DotNetSerial
             get
             {
                 // SerialPort uses -1 (InfiniteTimeout) for no timeout, which this cast shows as
-                // 4294967295. The setter's cast turns that value back into -1.
+                // 4294967295. The setter compares and stores through the int cast, which turns that
+                // value back into -1.
                 return (uint)m_SerialPort.ReadTimeout;
             }
             set
             {
-                if (((uint)value) != m_SerialPort.ReadTimeout)
+                if (((int)value) != m_SerialPort.ReadTimeout)
                 {
                     Close();
                     m_SerialPort.ReadTimeout = (int)value;
@@ -266,7 +267,7 @@ namespace IODevice.IOSerial.DotNetSerial
             }
             set
             {
-                if (((uint)value) != m_SerialPort.WriteTimeout)
+                if (((int)value) != m_SerialPort.WriteTimeout)
                 {
                     Close();
                     m_SerialPort.WriteTimeout = (int)value;

@@ -21,6 +21,8 @@ namespace IODevice.IOSerial.VPortMonitor
 
         private MessageWindow _messageWindow;
 
+        private IntPtr _notificationHandle;
+
         // To detect redundant calls
         private bool _disposed = false;
 
@@ -44,6 +46,8 @@ namespace IODevice.IOSerial.VPortMonitor
         /// Builds a filter for the single device interface class given by the GUID, copies it to
         /// unmanaged memory and registers the message window with it, so WM_DEVICECHANGE arrives
         /// for interfaces of that class. dbcc_size must hold the marshalled size of the structure.
+        /// The filter is only read during the call, so its buffer is freed right after it; the
+        /// registration is undone on Dispose.
         /// </summary>
         private void RegisterForNotifications()
         {
@@ -55,7 +59,8 @@ namespace IODevice.IOSerial.VPortMonitor
             IntPtr buffer = System.Runtime.InteropServices.Marshal.AllocHGlobal(data.dbcc_size);
             System.Runtime.InteropServices.Marshal.StructureToPtr(data, buffer, true);
 
-            Win32Imports.RegisterDeviceNotification(_messageWindow.WindowHwnd, buffer, Win32Imports.DEVICE_NOTIFY_WINDOW_HANDLE);
+            _notificationHandle = Win32Imports.RegisterDeviceNotification(_messageWindow.WindowHwnd, buffer, Win32Imports.DEVICE_NOTIFY_WINDOW_HANDLE);
+            System.Runtime.InteropServices.Marshal.FreeHGlobal(buffer);
         }
 
         /// <summary>
@@ -119,7 +124,7 @@ namespace IODevice.IOSerial.VPortMonitor
         /// \\?\USB#VID_1234&amp;PID_5678#ABC#{guid}, the first token gives USB after its ?\ marker,
         /// and the path becomes SYSTEM\CurrentControlSet\Enum\USB\VID_1234&amp;PID_5678\ABC.
         /// DeviceDesc there supplies the description and Device Parameters\PortName the port name.
-        /// Fewer than three tokens, or an empty PortName, yield null.
+        /// Fewer than three tokens, a missing key, or an empty PortName, yield null.
         /// </summary>
         private static PortInfo GetPortInfo(String deviceString)
         {
@@ -137,7 +142,7 @@ namespace IODevice.IOSerial.VPortMonitor
                 String DevRegistry = @"SYSTEM\CurrentControlSet\Enum\" + DevClass + @"\" + DevVid + @"\" + DevPid;
                 using (RegistryKey DevKey = Registry.LocalMachine.OpenSubKey(DevRegistry))
                 {
-                    Object data = DevKey.GetValue("DeviceDesc");
+                    Object data = DevKey?.GetValue("DeviceDesc");
                     if (data != null)
                     {
                         Description = data.ToString();
@@ -147,7 +152,7 @@ namespace IODevice.IOSerial.VPortMonitor
                 DevRegistry = DevRegistry + @"\Device Parameters";
                 using (RegistryKey DevKey = Registry.LocalMachine.OpenSubKey(DevRegistry))
                 {
-                    Object data = DevKey.GetValue("PortName");
+                    Object data = DevKey?.GetValue("PortName");
                     if (data != null)
                     {
                         PortName = data.ToString();
@@ -186,6 +191,8 @@ namespace IODevice.IOSerial.VPortMonitor
         {
             if (!_disposed)
             {
+                Win32Imports.UnregisterDeviceNotification(_notificationHandle);
+                _disposed = true;
             }
         }
         #endregion ctor/dtor
@@ -234,7 +241,7 @@ namespace IODevice.IOSerial.VPortMonitor
                 // DIGCF_PRESENT limits the set to attached devices, and DIGCF_PROFILE to the
                 // current hardware profile.
                 IntPtr setupSetPortsClasses = Win32Imports.SetupDiGetClassDevs(ref guid, IntPtr.Zero, IntPtr.Zero, Win32Imports.DIGCF_PRESENT | Win32Imports.DIGCF_PROFILE);
-                if (setupSetPortsClasses.ToInt32() != Win32Imports.INVALID_HANDLE_VALUE)
+                if (setupSetPortsClasses.ToInt64() != Win32Imports.INVALID_HANDLE_VALUE)
                 {
                     try
                     {

@@ -1,7 +1,8 @@
 /*
  * Implements ISerialPort directly on a Win32 file handle. Open builds the \\.\ device path, opens
- * it for read and write with CreateFile and applies timeouts with SetCommTimeouts, while Read,
- * Write and Purge act on that same handle through ReadFile, WriteFile and PurgeComm. The handle is
+ * it for read and write with CreateFile and applies the line settings with SetCommState and the
+ * timeouts with SetCommTimeouts, while Read, Write and Purge act on that same handle through
+ * ReadFile, WriteFile and PurgeComm. The handle is
  * the only connection state. Link settings are stored in fields, and changing any of them closes
  * the port so the handle must be opened again. Read, Write, ReadByte and Purge throw
  * InvalidOperationException when the port is not open.
@@ -265,6 +266,16 @@ namespace IODevice.IOSerial.Win32Serial
             {
                 return false;
             }
+
+            // Apply the line settings; eParity's order is the DCB's parity numbering.
+            DCB dcb = new DCB();
+            dcb.DCBlength = (uint)System.Runtime.InteropServices.Marshal.SizeOf(dcb);
+            Win32Imports.GetCommState(_PortHandle, ref dcb);
+            dcb.BaudRate = (uint)BaudRate;
+            dcb.ByteSize = (byte)DataBits;
+            dcb.Parity = (byte)Parity;
+            dcb.StopBits = (byte)(StopBits == eStopBits.Two ? 2 : (StopBits == eStopBits.OnePointFive ? 1 : 0));
+            Win32Imports.SetCommState(_PortHandle, ref dcb);
 
             // Set up the timeouts for the open port.
             COMMTIMEOUTS config = new COMMTIMEOUTS();
