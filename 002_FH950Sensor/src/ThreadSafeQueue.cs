@@ -41,7 +41,7 @@ namespace FH950_Sensor
             }
         }
 
-        public IEnumerable<T> GetEnumerator()
+        public IEnumerator<T> GetEnumerator()
         {
             Queue<T> copy;
             m_Lock.EnterReadLock();

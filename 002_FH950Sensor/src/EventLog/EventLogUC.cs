@@ -38,7 +38,7 @@ namespace FH950_Sensor.EventLog
         {
             InitializeComponent();
 
-            TextEncoding = new UTF32Encoding();
+            TextEncoding = new UTF8Encoding();
         }
 
         #endregion

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Text;
 using System.IO;
+using System.Globalization;
 
 using Modbus.Garlavia;
 
@@ -25,7 +26,7 @@ namespace FH950_Sensor.FirmwareUpdate
                 Filename = sFilename;
                 try
                 {
-                    Version = Convert.ToSingle(FlashVerFromFilename(sFilename));
+                    Version = Convert.ToSingle(FlashVerFromFilename(sFilename), CultureInfo.InvariantCulture);
                 }
                 catch
                 {
@@ -298,7 +299,16 @@ namespace FH950_Sensor.FirmwareUpdate
         private void OnXferComplete(IAsyncResult ar)
         {
             WriteFlashFileMethod dlgt = (WriteFlashFileMethod)ar.AsyncState;
-            Modbus.ModbusErrors.ModbusErrorCodes errCode = dlgt.EndInvoke(ar);
+            Modbus.ModbusErrors.ModbusErrorCodes errCode;
+            try
+            {
+                // a file that can't be read, or is shorter than its header, fails the update
+                errCode = dlgt.EndInvoke(ar);
+            }
+            catch
+            {
+                errCode = Modbus.ModbusErrors.ModbusErrorCodes.UnknownErrorCode;
+            }
             if (this.InvokeRequired)
             {
                 object[] args = new object[] { errCode };
@@ -314,6 +324,7 @@ namespace FH950_Sensor.FirmwareUpdate
             if (errCode == Modbus.ModbusErrors.ModbusErrorCodes.NoError)   // call was otherwise successful, 
             {
                 // now wait for the sensor to reboot and check the firmware version has updated
+                this.UseWaitCursor = true;
                 CheckFirmVerMethod dlgt = new CheckFirmVerMethod(CheckFirmVer);
                 dlgt.BeginInvoke(m_SelectedFile.Version, new AsyncCallback(CheckFirmVerComplete), dlgt);
             }
@@ -410,6 +421,7 @@ namespace FH950_Sensor.FirmwareUpdate
             else
                 MessageBox.Show("Firmware update failed.", "Firmware Update");
 
+            this.UseWaitCursor = false;
             fileSystemWatcher1.EnableRaisingEvents = m_OldFileWatchValue;
             RescanFileList();
 
@@ -427,12 +439,11 @@ namespace FH950_Sensor.FirmwareUpdate
             Modbus.ModbusErrors.ModbusErrorCodes errCode = Modbus.ModbusErrors.ModbusErrorCodes.UnknownErrorCode;
             try
             {
-                this.UseWaitCursor = true;
                 StringBuilder sbMessage = new StringBuilder("Waiting for sensor reboot");
 
                 // rebooting......
-                long timeout = Environment.TickCount + 25000;
-                while (timeout > Environment.TickCount)
+                int start = Environment.TickCount;
+                while (Environment.TickCount - start < 25000)
                 {
                     System.Threading.Thread.Sleep(1000);
                     sbMessage.Append(".");
@@ -462,7 +473,6 @@ namespace FH950_Sensor.FirmwareUpdate
             finally
             {
                 m_Owner.SetFooterText(String.Empty);
-                this.UseWaitCursor = false;
             }
             return errCode;
         }

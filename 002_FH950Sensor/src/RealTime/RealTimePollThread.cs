@@ -1,5 +1,6 @@
 using System;
 using System.Threading;
+using System.Windows.Forms;
 using Modbus.Garlavia.FH950.Sensor;
 using static FH950_Sensor.RealTime.RealtimeCommon;
 
@@ -77,9 +78,15 @@ namespace FH950_Sensor.RealTime
 
         public void Start(ThreadPriority threadPriority)
         {
-            if (!Stopped)
+            lock (m_StopLock)
             {
-                throw new RealTimePollThreadStartException("Thread is already running.");
+                if (!Stopped)
+                {
+                    throw new RealTimePollThreadStartException("Thread is already running.");
+                }
+
+                m_Stopped = false;
+                m_Stopping = false;
             }
 
             m_Thread = new Thread(new ThreadStart(ThreadWork));
@@ -162,12 +169,6 @@ namespace FH950_Sensor.RealTime
 
             try
             {
-                lock (m_StopLock)
-                {
-                    m_Stopped = false;
-                    m_Stopping = false;
-                }
-
                 // Loop until we're done
                 while (!Stopping)
                 {
@@ -176,7 +177,8 @@ namespace FH950_Sensor.RealTime
                     // Each reading gets its own object: the page queues and averages them.
                     m_Data = new FH950RealTimeData();
 
-                    if (OnDataEvent != null)
+                    DataEventHandler dataEvent = OnDataEvent;
+                    if (dataEvent != null)
                     {
                         bool readSuccessful = false;
 
@@ -240,7 +242,7 @@ namespace FH950_Sensor.RealTime
                             m_Data.SensorDataValid = false;
                         }
 
-                        OnDataEvent(m_Data);
+                        dataEvent(m_Data);
 
                         m_Owner.SetFooterText(string.Empty);
                     }
@@ -258,8 +260,9 @@ namespace FH950_Sensor.RealTime
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.Message, "Real Time");
             }
             finally
             {

@@ -156,7 +156,7 @@ namespace FH950_Sensor.RealTime
                 UseWaitCursor = true;
                 m_Thread.Stop();
                 ProcessQueueStopping = true;
-                while (!m_Thread.Stopped && !ProcessQueueStopped)
+                while (!m_Thread.Stopped || !ProcessQueueStopped)
                 {
                     Application.DoEvents();
                     Thread.Sleep(50);
@@ -187,6 +187,9 @@ namespace FH950_Sensor.RealTime
             lvData.Items.Clear();
             for (short i = 0; i < m_AvgListItem.SubItems.Count; i++)
                 m_AvgListItem.SubItems[i].Text = string.Empty;
+            m_FirstReading = true;
+            ProcessQueueStopping = false;
+            ProcessQueueStopped = false;
             m_ProcessQueueThread = new Thread(ProcessQueueMethod);
             m_ProcessQueueThread.Priority = ThreadPriority.BelowNormal;
             m_ProcessQueueThread.Start();
@@ -449,8 +452,6 @@ namespace FH950_Sensor.RealTime
 
         private void ProcessQueueMethod()
         {
-            ProcessQueueStopping = false;
-            ProcessQueueStopped = false;
             try
             {
                 while (!ProcessQueueStopping)
@@ -801,6 +802,11 @@ namespace FH950_Sensor.RealTime
                         break;
                 }
                 m_RTDataStrings[17] = data.StatusField.ToString();
+            }
+            else
+            {
+                for (int i = 1; i < 18; i++)
+                    m_RTDataStrings[i] = string.Empty;
             }
             if (cbxLogToFile.Checked &&
                 cbLoggingOption.SelectedIndex == (byte)eLoggingOptions.Raw)

@@ -69,9 +69,15 @@ namespace FH950_Sensor.SystemInfo
 
         public void Start(ThreadPriority threadPriority)
         {
-            if (!Stopped)
+            lock (m_StopLock)
             {
-                throw new SysInfoPollThreadStartException("Thread is already running.");
+                if (!Stopped)
+                {
+                    throw new SysInfoPollThreadStartException("Thread is already running.");
+                }
+
+                m_Stopped = false;
+                m_Stopping = false;
             }
 
             m_Thread = new Thread(new ThreadStart(ThreadWork));
@@ -97,12 +103,6 @@ namespace FH950_Sensor.SystemInfo
             DateTime sensorDateTime = DateTime.MinValue;
             try
             {
-                lock (m_StopLock)
-                {
-                    m_Stopped = false;
-                    m_Stopping = false;
-                }
-
                 // Loop until we're done
                 while (!Stopping)
                 {
@@ -164,8 +164,9 @@ namespace FH950_Sensor.SystemInfo
 
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.Message, "System Information");
             }
             finally
             {

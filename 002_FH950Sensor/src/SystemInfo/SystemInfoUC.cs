@@ -299,7 +299,7 @@ namespace FH950_Sensor.SystemInfo
                     return;
                 }
 
-                m_Owner.SetFooterText("Writing Clock: " + writeTime.ToString("MM/dd/yyyy HH:mm:ss tt"));
+                m_Owner.SetFooterText("Writing Clock: " + writeTime.ToString("MM/dd/yyyy hh:mm:ss tt"));
 
                 ModbusErrors.ModbusErrorCodes err;
                 lock (m_Owner.ModbusCommLock)

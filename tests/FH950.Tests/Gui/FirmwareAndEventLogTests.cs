@@ -1,7 +1,9 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Threading;
 using System.Windows.Forms;
 using FH950_Sensor.EventLog;
 using FH950_Sensor.FirmwareUpdate;
@@ -34,7 +36,12 @@ namespace FH950.Tests.Gui
             Directory.CreateDirectory(folder);
             WriteFirmwareFile(folder, "PVM_SENSOR_0_132_P01_AC_V1_10.bin", 110);
             WriteFirmwareFile(folder, "PVM_SENSOR_0_132_P01_AC_V1_25.bin", 125);
+            File.WriteAllBytes(Path.Combine(folder, "PVM_SENSOR_0_132_P01_AC_V1_30.bin"), new byte[5]);
             File.WriteAllText(Path.Combine(folder, "notes.txt"), "not an image");
+            // A comma decimal separator (it reaches the window with each call): versions still
+            // read from the names' dots.
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
             using (GuiSession gui = new GuiSession())
             {
                 FirmwareUC page = gui.Page<FirmwareUC>("firmwareUC");
@@ -42,13 +49,18 @@ namespace FH950.Tests.Gui
                 gui.Ui(() => GuiSession.Field<FolderBrowserDialog>(page, "dlgBrowse").SelectedPath = folder);
                 gui.Click(page, "btnBrowse");
                 ComboBox files = GuiSession.Field<ComboBox>(page, "cbFiles");
-                gui.WaitFor(() => files.Items.Count == 2, 5000, "files listed");
-                Assert.Equal(new[] { "1.25", "1.10" }, gui.Ui(() => files.Items.Cast<object>().Select(o => o.ToString()).ToArray()));
-                Assert.Equal("PVM_SENSOR_0_132_P01_AC_V1_25.bin", gui.Ui(() => GuiSession.Field<Label>(page, "lblFileName").Text));
+                gui.WaitFor(() => files.Items.Count == 3, 5000, "files listed");
+                Assert.Equal(new[] { "1,30", "1,25", "1,10" }, gui.Ui(() => files.Items.Cast<object>().Select(o => o.ToString()).ToArray()));
+                Assert.Equal("PVM_SENSOR_0_132_P01_AC_V1_30.bin", gui.Ui(() => GuiSession.Field<Label>(page, "lblFileName").Text));
                 object settings = typeof(FirmwareUC).Assembly.GetType("FH950_Sensor.Properties.Settings").GetProperty("Default").GetValue(null);
                 Assert.Equal(folder, settings.GetType().GetProperty("FirmwareDirectory").GetValue(settings));
 
                 gui.Connect();
+                // The 1.30 file is shorter than its 14-byte header.
+                gui.Click(page, "btnStart");
+                Assert.StartsWith("Firmware Update: Firmware update failed.", gui.WaitForMessage());
+                gui.WaitFor(() => GuiSession.Field<Button>(page, "btnStart").Enabled, 5000, "controls enabled again");
+                gui.Ui(() => files.SelectedIndex = 1);
                 gui.Click(page, "btnStart");
                 gui.WaitFor(() => GuiSession.Field<ProgressBar>(page, "progressBar1").Value == 100, 10000, "image written");
                 Assert.Equal("Firmware Update: Firmware update successful.", gui.WaitForMessage(40000));
@@ -57,6 +69,7 @@ namespace FH950.Tests.Gui
                     gui.Main.ModbusComm.FH950SensorModbusMaster.ReadUInt16(247, Registers.AppCodeVersion, out version);
                 Assert.Equal(125, version);
             }
+            Thread.CurrentThread.CurrentCulture = culture;
             Directory.Delete(folder, true);
         }
 
@@ -86,7 +99,7 @@ namespace FH950.Tests.Gui
                 gui.Click(page, "btnSave");
                 gui.WaitFor(() => File.Exists(csv) && new FileInfo(csv).Length > 0, 10000, "log saved");
             }
-            string[] lines = File.ReadAllText(csv, new UTF32Encoding()).Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
+            string[] lines = File.ReadAllText(csv).Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
             Assert.Equal("\"EvtTime\",\"EvtType\",\"EvtTypeText\",\"EvtData1\",\"EvtData2\"", lines[0]);
             Assert.EndsWith(",6,Event Log Erased,,", lines[1]);
             File.Delete(csv);

@@ -2,9 +2,12 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
+using FH950_Sensor;
 using FH950_Sensor.RealTime;
 using Xunit;
+using static FH950_Sensor.RealTime.RealtimeCommon;
 
 namespace FH950.Tests.Gui
 {
@@ -33,6 +36,7 @@ namespace FH950.Tests.Gui
             gui.WaitFor(() => raw.Items.Count >= rows, 15000, "rows");
             gui.Click(page, "btnStop");
             gui.WaitFor(() => GuiSession.Field<Button>(page, "btnStart").Enabled, 5000, "stopped");
+            Assert.True(GuiSession.Field<RealTimePollThread>(page, "m_Thread").Stopped, "polling still runs after Stop");
             return page;
         }
 
@@ -72,6 +76,19 @@ namespace FH950.Tests.Gui
                 int header = Array.FindIndex(lines, l => l.StartsWith("\"PCTime\""));
                 Assert.Equal(count, lines.Length - header - 1);
                 Assert.Equal(18, lines[header + 1].Split('\t').Length);
+
+                int queued = 0;
+                ThreadSafeQueue<FH950RealTimeData> queue = GuiSession.Field<ThreadSafeQueue<FH950RealTimeData>>(page, "m_Queue");
+                foreach (FH950RealTimeData data in queue)
+                    queued++;
+                Assert.Equal(queue.Count, queued);
+
+                // A stop that comes before the new thread runs still ends it.
+                RealTimePollThread poll = GuiSession.Field<RealTimePollThread>(page, "m_Thread");
+                poll.Start();
+                poll.Stop();
+                Thread.Sleep(1000);
+                Assert.True(poll.Stopped, "a stop right after the start was lost");
             }
         }
 
