@@ -49,7 +49,7 @@ namespace FH950.Tests.Gui
                 gui.Ui(() => GuiSession.Field<FolderBrowserDialog>(page, "dlgBrowse").SelectedPath = folder);
                 gui.Click(page, "btnBrowse");
                 ComboBox files = GuiSession.Field<ComboBox>(page, "cbFiles");
-                gui.WaitFor(() => files.Items.Count == 3, 5000, "files listed");
+                gui.WaitFor(() => GuiSession.Field<Label>(page, "lblBrowseFolder").Text == folder && files.Items.Count == 3, 5000, "files listed");
                 Assert.Equal(new[] { "1,30", "1,25", "1,10" }, gui.Ui(() => files.Items.Cast<object>().Select(o => o.ToString()).ToArray()));
                 Assert.Equal("PVM_SENSOR_0_132_P01_AC_V1_30.bin", gui.Ui(() => GuiSession.Field<Label>(page, "lblFileName").Text));
                 object settings = typeof(FirmwareUC).Assembly.GetType("FH950_Sensor.Properties.Settings").GetProperty("Default").GetValue(null);
