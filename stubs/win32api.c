@@ -163,6 +163,10 @@ static const struct { DWORD baud; speed_t speed; } speeds[] = {
     { 19200, B19200 }, { 38400, B38400 }, { 57600, B57600 }, { 115200, B115200 }
 };
 
+/* Indexed by ByteSize - 5 and by Parity. */
+static const tcflag_t sizes[] = { CS5, CS6, CS7, CS8 };
+static const tcflag_t parities[] = { 0, PARENB | PARODD, PARENB, PARENB | PARODD | CMSPAR, PARENB | CMSPAR };
+
 BOOL GetCommState(HANDLE h, DCB *dcb)
 {
     int fd = fd_of(h);
@@ -178,16 +182,19 @@ BOOL GetCommState(HANDLE h, DCB *dcb)
     for (i = 0; i < sizeof(speeds) / sizeof(speeds[0]); i++)
         if (speeds[i].speed == cfgetospeed(&t))
             dcb->BaudRate = speeds[i].baud;
-    dcb->ByteSize = (t.c_cflag & CSIZE) == CS5 ? 5 : (t.c_cflag & CSIZE) == CS6 ? 6 : (t.c_cflag & CSIZE) == CS7 ? 7 : 8;
-    dcb->Parity = !(t.c_cflag & PARENB) ? 0 : (t.c_cflag & CMSPAR) ? ((t.c_cflag & PARODD) ? 3 : 4) : ((t.c_cflag & PARODD) ? 1 : 2);
+    dcb->Parity = 0;
+    for (i = 0; i < sizeof(sizes) / sizeof(sizes[0]); i++)
+        if ((t.c_cflag & CSIZE) == sizes[i])
+            dcb->ByteSize = (uint8_t)(5 + i);
+    for (i = 0; i < sizeof(parities) / sizeof(parities[0]); i++)
+        if ((t.c_cflag & (PARENB | PARODD | CMSPAR)) == parities[i])
+            dcb->Parity = (uint8_t)i;
     dcb->StopBits = (t.c_cflag & CSTOPB) ? 2 : 0;
     return 1;
 }
 
 BOOL SetCommState(HANDLE h, const DCB *dcb)
 {
-    static const tcflag_t sizes[] = { CS5, CS6, CS7, CS8 };
-    static const tcflag_t parities[] = { 0, PARENB | PARODD, PARENB, PARENB | PARODD | CMSPAR, PARENB | CMSPAR };
     int fd = fd_of(h);
     struct termios t;
     size_t i;
