@@ -4,7 +4,7 @@
 # FH950_Sensor.exe under Mono on $DISPLAY. Options are passed to the sensor stand-in
 # (--address N, --locked). Link and stand-in end with the program.
 cd "$(dirname "$0")"
-APP=002_FH950Sensor/bin/Debug/net48/FH950_Sensor.exe
+APP=FH950_Sensor/bin/Debug/net48/FH950_Sensor.exe
 SENSOR=stubs/FH950Simulator/bin/Debug/net48/FH950Simulator.exe
 if [ ! -f "$APP" ] || [ ! -f "$SENSOR" ] || [ ! -f stubs/lib/ptyshim.so ]; then
     dotnet build FH950Sensor.slnx || exit 1
