@@ -165,7 +165,7 @@ namespace FH950_Sensor.RealTime
         private void ThreadWork()
         {
             bool firstRead = true;
-            ushort[] arData = new ushort[55];
+            ushort[] arData = new ushort[NumRegisters];
 
             try
             {
@@ -194,7 +194,7 @@ namespace FH950_Sensor.RealTime
                             }
 
                             // read the data - assume it all gets read ok
-                            if (m_Owner.ModbusComm.FH950SensorModbusMaster.ReadHoldingRegisters((ushort)m_Owner.ModbusAddress, 40027, 55, ref arData) == Modbus.ModbusErrors.ModbusErrorCodes.NoError)
+                            if (m_Owner.ModbusComm.FH950SensorModbusMaster.ReadHoldingRegisters((ushort)m_Owner.ModbusAddress, StartRegister, NumRegisters, ref arData) == Modbus.ModbusErrors.ModbusErrorCodes.NoError)
                             {
                                 readSuccessful = true;
                             }

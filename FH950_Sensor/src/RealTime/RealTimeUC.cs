@@ -51,7 +51,7 @@ namespace FH950_Sensor.RealTime
             m_AvgListItem = lvDataAvg.Items.Add(string.Empty);
             for (short i = 1; i < lvDataAvg.Columns.Count; i++)
                 m_AvgListItem.SubItems.Add(string.Empty);
-            m_RTDataStrings = new string[18];
+            m_RTDataStrings = new string[RT_DataCount];
             m_LogPath = string.Format("{0}{1}FH950_Sensor{1}RealTimeLogs",
                 Environment.GetFolderPath(Environment.SpecialFolder.Personal), Path.DirectorySeparatorChar);
             lblLogFolder.Text = m_LogPath;
@@ -323,7 +323,7 @@ namespace FH950_Sensor.RealTime
         private string GetLogFileRowData()
         {
             StringBuilder sb = new StringBuilder();
-            for (short i = 0; i < 18; i++)
+            for (short i = 0; i < RT_DataCount; i++)
             {
                 if (i > 0)
                     sb.Append(LogFileDelim);
@@ -482,87 +482,87 @@ namespace FH950_Sensor.RealTime
             float sec = (float)((IvalObj)cbQueryInterval.SelectedItem).Interval / 1000f;
             float result;
             float delta = sec / (sec + (float)count);
-            for (int i = 0; i < 18; i++)
+            for (int i = 0; i < RT_DataCount; i++)
             {
                 m_RTDataStrings[i] = string.Empty;
                 switch (i)
                 {
-                    case (1):
+                    case (RT_MedianFilterSize):
                         result = curData.MedianFilterSize;
                         m_PriorRCReading.MedianFilterSize = Convert.ToUInt16(result);
                         m_RTDataStrings[i] = result.ToString();
                         break;
-                    case (2):
+                    case (RT_CalibratedLevel):
                         result = (delta * curData.CalibratedLevel) + ((1 - delta) * m_PriorRCReading.CalibratedLevel);
                         m_PriorRCReading.CalibratedLevel = result;
                         m_RTDataStrings[i] = result.ToString("F3");
                         break;
-                    case (4):
+                    case (RT_CalibratedVelocity):
                         result = (delta * curData.CalibratedVelocity) + ((1 - delta) * m_PriorRCReading.CalibratedVelocity);
                         m_PriorRCReading.CalibratedVelocity = result;
                         m_RTDataStrings[i] = result.ToString("F3");
                         break;
-                    case (6):
+                    case (RT_ConductivityPct):
                         result = (delta * curData.ConductivityPct) + ((1 - delta) * m_PriorRCReading.ConductivityPct);
                         m_PriorRCReading.ConductivityPct = result;
                         m_RTDataStrings[i] = result.ToString("F2");
                         break;
-                    case (7):
+                    case (RT_ConductivityVal):
                         result = (delta * curData.ConductivityValue) + ((1 - delta) * m_PriorRCReading.ConductivityValue);
                         m_PriorRCReading.ConductivityValue = result;
                         m_RTDataStrings[i] = result.ToString("F3");
                         break;
-                    case (8):
+                    case (RT_Temperature):
                         result = (delta * curData.Temperature) + ((1 - delta) * m_PriorRCReading.Temperature);
                         m_PriorRCReading.Temperature = result;
                         m_RTDataStrings[i] = result.ToString("F1");
                         break;
-                    case (9):
+                    case (RT_LevelADC32):
                         result = (delta * curData.LevelADC32) + ((1 - delta) * m_PriorRCReading.LevelADC32);
                         m_PriorRCReading.LevelADC32 = (uint)result;
                         m_RTDataStrings[i] = ((uint)result).ToString("X8");
                         break;
-                    case (12):
+                    case (RT_VelocityPlusADC):
                         result = (delta * curData.VelocityPlusADC) + ((1 - delta) * m_PriorRCReading.VelocityPlusADC);
                         m_PriorRCReading.VelocityPlusADC = (ushort)result;
                         m_RTDataStrings[i] = ((uint)result).ToString("X4");
                         break;
-                    case (13):
+                    case (RT_VelocityMinusADC):
                         result = (delta * curData.VelocityMinusADC) + ((1 - delta) * m_PriorRCReading.VelocityMinusADC);
                         m_PriorRCReading.VelocityMinusADC = (ushort)result;
                         m_RTDataStrings[i] = ((uint)result).ToString("X4");
                         break;
-                    case (14):
+                    case (RT_VelocitySumADC):
                         result = (delta * curData.VelocitySumADC) + ((1 - delta) * m_PriorRCReading.VelocitySumADC);
                         m_PriorRCReading.VelocitySumADC = (int)result;
                         m_RTDataStrings[i] = ((int)result).ToString("D");
                         break;
-                    case (15):
+                    case (RT_TemperatureADC):
                         result = (delta * curData.TemperatureADC) + ((1 - delta) * m_PriorRCReading.TemperatureADC);
                         m_PriorRCReading.TemperatureADC = (ushort)result;
                         m_RTDataStrings[i] = ((uint)result).ToString("X4");
                         break;
-                    case (5):
+                    case (RT_MagnetCheckADC):
                         result = (delta * curData.MagnetCheckADC) + ((1 - delta) * m_PriorRCReading.MagnetCheckADC);
                         m_PriorRCReading.MagnetCheckADC = (ushort)result;
                         m_RTDataStrings[i] = ((uint)result).ToString("X4");
                         break;
-                    case (3):
+                    case (RT_LevelCheckADC):
                         result = (delta * curData.LevelCheckADC) + ((1 - delta) * m_PriorRCReading.LevelCheckADC);
                         m_PriorRCReading.LevelCheckADC = (ushort)result;
                         m_RTDataStrings[i] = ((uint)result).ToString("X4");
                         break;
-                    case (10):
+                    case (RT_LevelADC24):
                         result = (delta * curData.LevelADC24) + ((1 - delta) * m_PriorRCReading.LevelADC24);
                         m_PriorRCReading.LevelADC24 = (uint)result;
                         m_RTDataStrings[i] = ((uint)result).ToString("X8");
                         break;
-                    case (11):
+                    case (RT_LevelVolts):
                         result = (delta * curData.LevelVoltage) + ((1 - delta) * m_PriorRCReading.LevelVoltage);
                         m_PriorRCReading.LevelVoltage = result;
                         m_RTDataStrings[i] = result.ToString("F6");
                         break;
-                    case (16):
+                    case (RT_LineFrequency):
                         switch (curData.LineFrequency)
                         {
                             case (eLineFrequency.Line50Hz):
@@ -573,7 +573,7 @@ namespace FH950_Sensor.RealTime
                                 break;
                         }
                         break;
-                    case (17):
+                    case (RT_StatusField):
                         result = (float)curData.StatusField;
                         m_PriorRCReading.StatusField = Convert.ToUInt16(result);
                         m_RTDataStrings[i] = result.ToString();
@@ -586,7 +586,7 @@ namespace FH950_Sensor.RealTime
         {
             short i,j;
             double sum;
-            for (int iIdx = 0; iIdx < 18; iIdx++)
+            for (int iIdx = 0; iIdx < RT_DataCount; iIdx++)
             {
                 m_RTDataStrings[iIdx] = string.Empty;
                 if (arData.Length < 1)
@@ -595,11 +595,11 @@ namespace FH950_Sensor.RealTime
                 j = 0;
                 switch (iIdx)
                 {
-                    case (1):
+                    case (RT_MedianFilterSize):
                         if (arData.Length > 0)
                             m_RTDataStrings[iIdx] = arData[0].MedianFilterSize.ToString();
                         break;
-                    case (2):
+                    case (RT_CalibratedLevel):
                         for (i = 0; i < arData.Length; i++)
                         {
                             sum += arData[i].CalibratedLevel;
@@ -608,7 +608,7 @@ namespace FH950_Sensor.RealTime
                         if (j > 0)
                             m_RTDataStrings[iIdx] = (sum / j).ToString("F3");
                         break;
-                    case (4):
+                    case (RT_CalibratedVelocity):
                         for (i = 0; i < arData.Length; i++)
                         {
                             sum += arData[i].CalibratedVelocity;
@@ -617,7 +617,7 @@ namespace FH950_Sensor.RealTime
                         if (j > 0)
                             m_RTDataStrings[iIdx] = (sum / j).ToString("F3");
                         break;
-                    case (6):
+                    case (RT_ConductivityPct):
                         for (i = 0; i < arData.Length; i++)
                         {
                             sum += arData[i].ConductivityPct;
@@ -626,7 +626,7 @@ namespace FH950_Sensor.RealTime
                         if (j > 0)
                             m_RTDataStrings[iIdx] = (sum / j).ToString("F2");
                         break;
-                    case (7):
+                    case (RT_ConductivityVal):
                         for (i = 0; i < arData.Length; i++)
                         {
                             sum += arData[i].ConductivityValue;
@@ -635,7 +635,7 @@ namespace FH950_Sensor.RealTime
                         if (j > 0)
                             m_RTDataStrings[iIdx] = (sum / j).ToString("F3");
                         break;
-                    case (8):
+                    case (RT_Temperature):
                         for (i = 0; i < arData.Length; i++)
                         {
                             sum += arData[i].Temperature;
@@ -644,7 +644,7 @@ namespace FH950_Sensor.RealTime
                         if (j > 0)
                             m_RTDataStrings[iIdx] = (sum / j).ToString("F1");
                         break;
-                    case (9):
+                    case (RT_LevelADC32):
                         for (i = 0; i < arData.Length; i++)
                         {
                             sum += arData[i].LevelADC32;
@@ -653,7 +653,7 @@ namespace FH950_Sensor.RealTime
                         if (j > 0)
                             m_RTDataStrings[iIdx] = ((uint)(sum / j)).ToString("X8");
                         break;
-                    case (12):
+                    case (RT_VelocityPlusADC):
                         for (i = 0; i < arData.Length; i++)
                         {
                             sum += arData[i].VelocityPlusADC;
@@ -662,7 +662,7 @@ namespace FH950_Sensor.RealTime
                         if (j > 0)
                             m_RTDataStrings[iIdx] = ((uint)(sum / j)).ToString("X4");
                         break;
-                    case (13):
+                    case (RT_VelocityMinusADC):
                         for (i = 0; i < arData.Length; i++)
                         {
                             sum += arData[i].VelocityMinusADC;
@@ -671,7 +671,7 @@ namespace FH950_Sensor.RealTime
                         if (j > 0)
                             m_RTDataStrings[iIdx] = ((uint)(sum / j)).ToString("X4");
                         break;
-                    case (14):
+                    case (RT_VelocitySumADC):
                         for (i = 0; i < arData.Length; i++)
                         {
                             sum += arData[i].VelocitySumADC;
@@ -680,7 +680,7 @@ namespace FH950_Sensor.RealTime
                         if (j > 0)
                             m_RTDataStrings[iIdx] = ((int)(sum / j)).ToString("D");
                         break;
-                    case (15):
+                    case (RT_TemperatureADC):
                         for (i = 0; i < arData.Length; i++)
                         {
                             sum += arData[i].TemperatureADC;
@@ -689,7 +689,7 @@ namespace FH950_Sensor.RealTime
                         if (j > 0)
                             m_RTDataStrings[iIdx] = ((uint)(sum / j)).ToString("X4");
                         break;
-                    case (5):
+                    case (RT_MagnetCheckADC):
                         for (i = 0; i < arData.Length; i++)
                         {
                             sum += arData[i].MagnetCheckADC;
@@ -698,7 +698,7 @@ namespace FH950_Sensor.RealTime
                         if (j > 0)
                             m_RTDataStrings[iIdx] = ((uint)(sum / j)).ToString("X4");
                         break;
-                    case (3):
+                    case (RT_LevelCheckADC):
                         for (i = 0; i < arData.Length; i++)
                         {
                             sum += arData[i].LevelCheckADC;
@@ -707,7 +707,7 @@ namespace FH950_Sensor.RealTime
                         if (j > 0)
                             m_RTDataStrings[iIdx] = ((uint)(sum / j)).ToString("X4");
                         break;
-                    case (10):
+                    case (RT_LevelADC24):
                         for (i = 0; i < arData.Length; i++)
                         {
                             sum += arData[i].LevelADC24;
@@ -716,7 +716,7 @@ namespace FH950_Sensor.RealTime
                         if (j > 0)
                             m_RTDataStrings[iIdx] = ((uint)(sum / j)).ToString("X8");
                         break;
-                    case (11):
+                    case (RT_LevelVolts):
                         for (i = 0; i < arData.Length; i++)
                         {
                             sum += arData[i].LevelVoltage;
@@ -725,21 +725,21 @@ namespace FH950_Sensor.RealTime
                         if (j > 0)
                             m_RTDataStrings[iIdx] = (sum / j).ToString("F6");
                         break;
-                    case (16):
+                    case (RT_LineFrequency):
                         if (arData.Length > 0)
                         {
                             switch (arData[0].LineFrequency)
                             {
                                 case (eLineFrequency.Line50Hz):
-                                    m_RTDataStrings[16] = "50Hz";
+                                    m_RTDataStrings[RT_LineFrequency] = "50Hz";
                                     break;
                                 case (eLineFrequency.Line60Hz):
-                                    m_RTDataStrings[16] = "60Hz";
+                                    m_RTDataStrings[RT_LineFrequency] = "60Hz";
                                     break;
                             }
                         }
                         break;
-                    case (17):
+                    case (RT_StatusField):
                         if (arData.Length > 0)
                             m_RTDataStrings[iIdx] = arData[0].StatusField.ToString();
                         break;
@@ -770,42 +770,42 @@ namespace FH950_Sensor.RealTime
             }
             lblTotal.Text = data.TotalCommandCount.ToString();
             lblFailed.Text = data.FailedCommandCount.ToString();
-            m_RTDataStrings[0] = data.PCTime.ToString("MM/dd/yy HH:mm:ss:fff");
+            m_RTDataStrings[RT_PCTime] = data.PCTime.ToString("MM/dd/yy HH:mm:ss:fff");
             //Unfiltered
             if (data.SensorDataValid)
             {
-                m_RTDataStrings[1] = data.MedianFilterSize.ToString();
-                m_RTDataStrings[2] = data.CalibratedLevel.ToString("F3");
-                m_RTDataStrings[4] = data.CalibratedVelocity.ToString("F3");
-                m_RTDataStrings[6] = data.ConductivityPct.ToString("F2");
-                m_RTDataStrings[7] = data.ConductivityValue.ToString("F3");
-                m_RTDataStrings[8] = data.Temperature.ToString("F1");
-                m_RTDataStrings[9] = data.LevelADC32.ToString("D");
-                m_RTDataStrings[12] = data.VelocityPlusADC.ToString("D");
-                m_RTDataStrings[13] = data.VelocityMinusADC.ToString("D");
-                m_RTDataStrings[14] = data.VelocitySumADC.ToString("D");
-                m_RTDataStrings[15] = data.TemperatureADC.ToString("D");
-                m_RTDataStrings[5] = data.MagnetCheckADC.ToString("D");
-                m_RTDataStrings[3] = data.LevelCheckADC.ToString("D");
-                m_RTDataStrings[11] = data.LevelVoltage.ToString("F6");
-                m_RTDataStrings[10] = data.LevelADC24.ToString("D");
+                m_RTDataStrings[RT_MedianFilterSize] = data.MedianFilterSize.ToString();
+                m_RTDataStrings[RT_CalibratedLevel] = data.CalibratedLevel.ToString("F3");
+                m_RTDataStrings[RT_CalibratedVelocity] = data.CalibratedVelocity.ToString("F3");
+                m_RTDataStrings[RT_ConductivityPct] = data.ConductivityPct.ToString("F2");
+                m_RTDataStrings[RT_ConductivityVal] = data.ConductivityValue.ToString("F3");
+                m_RTDataStrings[RT_Temperature] = data.Temperature.ToString("F1");
+                m_RTDataStrings[RT_LevelADC32] = data.LevelADC32.ToString("D");
+                m_RTDataStrings[RT_VelocityPlusADC] = data.VelocityPlusADC.ToString("D");
+                m_RTDataStrings[RT_VelocityMinusADC] = data.VelocityMinusADC.ToString("D");
+                m_RTDataStrings[RT_VelocitySumADC] = data.VelocitySumADC.ToString("D");
+                m_RTDataStrings[RT_TemperatureADC] = data.TemperatureADC.ToString("D");
+                m_RTDataStrings[RT_MagnetCheckADC] = data.MagnetCheckADC.ToString("D");
+                m_RTDataStrings[RT_LevelCheckADC] = data.LevelCheckADC.ToString("D");
+                m_RTDataStrings[RT_LevelVolts] = data.LevelVoltage.ToString("F6");
+                m_RTDataStrings[RT_LevelADC24] = data.LevelADC24.ToString("D");
                 switch (data.LineFrequency)
                 {
                     case (eLineFrequency.Line50Hz):
-                        m_RTDataStrings[16] = "50Hz";
+                        m_RTDataStrings[RT_LineFrequency] = "50Hz";
                         break;
                     case (eLineFrequency.Line60Hz):
-                        m_RTDataStrings[16] = "60Hz";
+                        m_RTDataStrings[RT_LineFrequency] = "60Hz";
                         break;
                     default:
-                        m_RTDataStrings[16] = "";
+                        m_RTDataStrings[RT_LineFrequency] = "";
                         break;
                 }
-                m_RTDataStrings[17] = data.StatusField.ToString();
+                m_RTDataStrings[RT_StatusField] = data.StatusField.ToString();
             }
             else
             {
-                for (int i = 1; i < 18; i++)
+                for (int i = 1; i < RT_DataCount; i++)
                     m_RTDataStrings[i] = string.Empty;
             }
             if (cbxLogToFile.Checked &&
@@ -819,8 +819,8 @@ namespace FH950_Sensor.RealTime
                 for (idx = RowRemoveCount - 1; idx >= 0; idx--)
                     lvData.Items.RemoveAt(idx);
             }
-            ListViewItem item = new ListViewItem(m_RTDataStrings[0]);
-            for (idx = 2; idx < 18; idx++)
+            ListViewItem item = new ListViewItem(m_RTDataStrings[RT_PCTime]);
+            for (idx = RT_CalibratedLevel; idx < RT_DataCount; idx++)
                 item.SubItems.Add(m_RTDataStrings[idx]);
             lvData.Items.Add(item);
             lvData.EndUpdate();
@@ -853,14 +853,14 @@ namespace FH950_Sensor.RealTime
                     GetAvgDataStrings(avgValues);
                     break;
             }
-            m_RTDataStrings[0] = data.PCTime.ToString("MM/dd/yy HH:mm:ss:fff");
+            m_RTDataStrings[RT_PCTime] = data.PCTime.ToString("MM/dd/yy HH:mm:ss:fff");
             if (cbxLogToFile.Checked &&
                 cbLoggingOption.SelectedIndex == (byte)eLoggingOptions.Filtered)
                 m_LogFile.LogRow(GetLogFileRowData());
             lvDataAvg.BeginUpdate();
-            m_AvgListItem.Text = m_RTDataStrings[0];
+            m_AvgListItem.Text = m_RTDataStrings[RT_PCTime];
             short iSubItm = 1;
-            for (idx = 2; idx < 18;idx++)
+            for (idx = RT_CalibratedLevel; idx < RT_DataCount;idx++)
                 m_AvgListItem.SubItems[iSubItm++].Text = m_RTDataStrings[idx];
             lvDataAvg.EndUpdate();
         }
