@@ -75,7 +75,7 @@ namespace IODevice
             StringBuilder sb = new StringBuilder();
             int i = (bytes < data.Length) ? bytes : data.Length;
             for (int t = 0; t < i; ++t)
-                sb.Append(((byte)data[t]).ToString("X2"));
+                sb.Append(data[t].ToString("X2"));
 
             DoCommEvent(cType, bytes, sb.ToString());
         }

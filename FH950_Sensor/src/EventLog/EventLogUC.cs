@@ -138,14 +138,14 @@ namespace FH950_Sensor.EventLog
 
             lock (m_Owner.ModbusCommLock)
             {
-                errCode = m_Owner.ModbusComm.FH950SensorModbusMaster.RunProgramSequence((UInt16)m_Owner.ModbusAddress, NBLProgramSequenceCodes.EraseEventLog.Code, NBLProgramSequenceCodes.EraseEventLog.Param_Start, 5000, out result, false);
+                errCode = m_Owner.ModbusComm.FH950SensorModbusMaster.RunProgramSequence(m_Owner.ModbusAddress, NBLProgramSequenceCodes.EraseEventLog.Code, NBLProgramSequenceCodes.EraseEventLog.Param_Start, 5000, out result, false);
                 if (errCode == ModbusErrors.ModbusErrorCodes.NoError)
                 {
                     tickEnd = Environment.TickCount + 30000;
                     while ((tickEnd > Environment.TickCount) && (result == NBLProgramSequenceCodes.EraseEventLog.Result_InProgress))
                     {
                         Thread.Sleep(1000);
-                        errCode = m_Owner.ModbusComm.FH950SensorModbusMaster.RunProgramSequence((UInt16)m_Owner.ModbusAddress, NBLProgramSequenceCodes.EraseEventLog.Code, NBLProgramSequenceCodes.EraseEventLog.Param_GetStatus, 5000, out result, false);
+                        errCode = m_Owner.ModbusComm.FH950SensorModbusMaster.RunProgramSequence(m_Owner.ModbusAddress, NBLProgramSequenceCodes.EraseEventLog.Code, NBLProgramSequenceCodes.EraseEventLog.Param_GetStatus, 5000, out result, false);
                         if (errCode != ModbusErrors.ModbusErrorCodes.NoError)
                             result = NBLProgramSequenceCodes.EraseEventLog.Result_InProgress;
                     }
@@ -261,7 +261,7 @@ namespace FH950_Sensor.EventLog
 
             lock (m_Owner.ModbusCommLock)
             {
-                res.errCode = m_Owner.ModbusComm.FH950SensorModbusMaster.ReadFile((UInt16)m_Owner.ModbusAddress, FileID.EventLog, false, ref recvStream);
+                res.errCode = m_Owner.ModbusComm.FH950SensorModbusMaster.ReadFile(m_Owner.ModbusAddress, FileID.EventLog, false, ref recvStream);
             }
 
             res.stream = recvStream;

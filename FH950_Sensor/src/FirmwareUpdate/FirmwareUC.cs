@@ -464,7 +464,7 @@ namespace FH950_Sensor.FirmwareUpdate
 
                 if (errCode == Modbus.ModbusErrors.ModbusErrorCodes.NoError)
                 {
-                    float fwv = (float)holdingReg / 100.0f;
+                    float fwv = holdingReg / 100.0f;
                     if (Math.Abs(flashedVersion - fwv) > .009)   // version doesn't match
                         errCode = Modbus.ModbusErrors.ModbusErrorCodes.UnknownErrorCode;
                 }

@@ -171,7 +171,7 @@ namespace FH950_Sensor.Programming
                 {
                     try
                     {
-                        responseCode = this.m_Owner.ModbusComm.FH950SensorModbusMaster.ReadHoldingRegisters((byte)this.m_Owner.ModbusAddress, (ushort)40027, (ushort)2, ref values);
+                        responseCode = this.m_Owner.ModbusComm.FH950SensorModbusMaster.ReadHoldingRegisters(this.m_Owner.ModbusAddress, 40027, 2, ref values);
                     }
                     catch (Exception ex)
                     {
@@ -239,7 +239,7 @@ namespace FH950_Sensor.Programming
                         values[0] = (ushort)pSettings.LineFrequency;
                         values[1] = pSettings.MedianFilterSize;
 
-                        responseCode = this.m_Owner.ModbusComm.FH950SensorModbusMaster.PresetMultipleRegisters((byte)this.m_Owner.ModbusAddress, (ushort)40027, (ushort)2, values);
+                        responseCode = this.m_Owner.ModbusComm.FH950SensorModbusMaster.PresetMultipleRegisters(this.m_Owner.ModbusAddress, 40027, 2, values);
                     }
                     catch (Exception ex)
                     {

@@ -112,8 +112,8 @@ namespace FH950_Sensor.RealTime
 
             int val;
 
-            val = (int)(arData[startPos] & 0xffff);
-            val += (int)((arData[startPos + 1] & 0xffff) << 16);
+            val = arData[startPos] & 0xffff;
+            val += (arData[startPos + 1] & 0xffff) << 16;
             return BitConverter.ToSingle(BitConverter.GetBytes(val), 0);
         }
 
@@ -126,8 +126,8 @@ namespace FH950_Sensor.RealTime
 
             int val;
 
-            val = (int)(arData[startPos] & 0xffff);
-            val += (int)((arData[startPos + 1] & 0xffff) << 16);
+            val = arData[startPos] & 0xffff;
+            val += (arData[startPos + 1] & 0xffff) << 16;
 
             return val;
         }
@@ -141,8 +141,8 @@ namespace FH950_Sensor.RealTime
 
             Int32 val;
 
-            val = (Int32)(arData[startPos] & 0xffff);
-            val += (Int32)((arData[startPos + 1] & 0xffff) << 16);
+            val = arData[startPos] & 0xffff;
+            val += (arData[startPos + 1] & 0xffff) << 16;
             return BitConverter.ToUInt32(BitConverter.GetBytes(val), 0);
         }
 
@@ -154,11 +154,11 @@ namespace FH950_Sensor.RealTime
             // if the msb of the 30-bit number is set, it's positive, counting up from zero
             if ((levelADC32 & 0x20000000) != 0)
             {
-                levelVoltage = (float)levelADC24 * 1.25f / (float)Math.Pow(2, 24);
+                levelVoltage = levelADC24 * 1.25f / (float)Math.Pow(2, 24);
             }
             else // it's negative
             {
-                levelVoltage = ((float)levelADC24 - (float)Math.Pow(2, 24)) * 1.25f / (float)Math.Pow(2, 24);
+                levelVoltage = (levelADC24 - (float)Math.Pow(2, 24)) * 1.25f / (float)Math.Pow(2, 24);
             }
         }
 
@@ -194,7 +194,7 @@ namespace FH950_Sensor.RealTime
                             }
 
                             // read the data - assume it all gets read ok
-                            if (m_Owner.ModbusComm.FH950SensorModbusMaster.ReadHoldingRegisters((ushort)m_Owner.ModbusAddress, StartRegister, NumRegisters, ref arData) == Modbus.ModbusErrors.ModbusErrorCodes.NoError)
+                            if (m_Owner.ModbusComm.FH950SensorModbusMaster.ReadHoldingRegisters(m_Owner.ModbusAddress, StartRegister, NumRegisters, ref arData) == Modbus.ModbusErrors.ModbusErrorCodes.NoError)
                             {
                                 readSuccessful = true;
                             }

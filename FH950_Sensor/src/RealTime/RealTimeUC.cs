@@ -255,19 +255,19 @@ namespace FH950_Sensor.RealTime
                         break;
                 }
                 errorCode = m_Owner.ModbusComm.FH950SensorModbusMaster.ReadSerialNumber(
-                    (ushort)m_Owner.ModbusAddress, out sSN);
+                    m_Owner.ModbusAddress, out sSN);
                 if (errorCode != ModbusErrors.ModbusErrorCodes.NoError)
                     sSN = string.Empty;
                 sb.AppendFormat("\"S/N: {0}\"\r\n", sSN);
                 values = new ushort[1];
                 errorCode = m_Owner.ModbusComm.FH950SensorModbusMaster.ReadHoldingRegisters(
-                    (ushort)m_Owner.ModbusAddress, Registers.AppCodeVersion, 2, ref values);
+                    m_Owner.ModbusAddress, Registers.AppCodeVersion, 2, ref values);
                 if (errorCode == ModbusErrors.ModbusErrorCodes.NoError)
                     sb.AppendFormat("\"Firmware Version: {0:0.00}\"\r\n", values[0] / 100f);
                 else
                     sb.AppendFormat("\"Firmware Version: \"\r\n");
                 errorCode = m_Owner.ModbusComm.FH950SensorModbusMaster.ReadCalibrationFile(
-                    (ushort)m_Owner.ModbusAddress, out calFile);
+                    m_Owner.ModbusAddress, out calFile);
                 if (errorCode == ModbusErrors.ModbusErrorCodes.NoError)
                 {
                     sb.AppendFormat("\"Calibration File Version: {0}\"\r\n", calFile.BodyFormat);
@@ -479,9 +479,9 @@ namespace FH950_Sensor.RealTime
         private void GetRCDataStrings(FH950RealTimeData curData)
         {
             byte count = Convert.ToByte(cbRC.SelectedItem);
-            float sec = (float)((IvalObj)cbQueryInterval.SelectedItem).Interval / 1000f;
+            float sec = ((IvalObj)cbQueryInterval.SelectedItem).Interval / 1000f;
             float result;
-            float delta = sec / (sec + (float)count);
+            float delta = sec / (sec + count);
             for (int i = 0; i < RT_DataCount; i++)
             {
                 m_RTDataStrings[i] = string.Empty;
@@ -574,7 +574,7 @@ namespace FH950_Sensor.RealTime
                         }
                         break;
                     case (RT_StatusField):
-                        result = (float)curData.StatusField;
+                        result = curData.StatusField;
                         m_PriorRCReading.StatusField = Convert.ToUInt16(result);
                         m_RTDataStrings[i] = result.ToString();
                         break;

@@ -117,14 +117,14 @@ namespace FH950_Sensor.SystemInfo
                             lock (m_Owner.ModbusCommLock)
                             {
                                 m_Owner.SetFooterText("Reading sensor serial number");
-                                if (m_Owner.ModbusComm.FH950SensorModbusMaster.ReadSerialNumber((ushort)m_Owner.ModbusAddress, out serialNumber) == ModbusErrors.ModbusErrorCodes.NoError)
+                                if (m_Owner.ModbusComm.FH950SensorModbusMaster.ReadSerialNumber(m_Owner.ModbusAddress, out serialNumber) == ModbusErrors.ModbusErrorCodes.NoError)
                                 {
                                     if (!Stopping)
                                     {
                                         m_Owner.SetFooterText("Reading sensor information");
-                                        if (m_Owner.ModbusComm.FH950SensorModbusMaster.ReadUInt8((ushort)m_Owner.ModbusAddress, 40026, out modelNumber) == ModbusErrors.ModbusErrorCodes.NoError &&
-                                            m_Owner.ModbusComm.FH950SensorModbusMaster.ReadHoldingRegisters((ushort)m_Owner.ModbusAddress, Registers.AppCodeVersion, 2, ref arData) == ModbusErrors.ModbusErrorCodes.NoError &&
-                                            m_Owner.ModbusComm.FH950SensorModbusMaster.ReadUInt8((ushort)m_Owner.ModbusAddress, 40049, out revCoil) == ModbusErrors.ModbusErrorCodes.NoError)
+                                        if (m_Owner.ModbusComm.FH950SensorModbusMaster.ReadUInt8(m_Owner.ModbusAddress, 40026, out modelNumber) == ModbusErrors.ModbusErrorCodes.NoError &&
+                                            m_Owner.ModbusComm.FH950SensorModbusMaster.ReadHoldingRegisters(m_Owner.ModbusAddress, Registers.AppCodeVersion, 2, ref arData) == ModbusErrors.ModbusErrorCodes.NoError &&
+                                            m_Owner.ModbusComm.FH950SensorModbusMaster.ReadUInt8(m_Owner.ModbusAddress, 40049, out revCoil) == ModbusErrors.ModbusErrorCodes.NoError)
                                         {
                                             m_SysInfo.SerialNumber = serialNumber;
                                             m_SysInfo.ModelNumber = modelNumber;
@@ -145,7 +145,7 @@ namespace FH950_Sensor.SystemInfo
                                 lock (m_Owner.ModbusCommLock)
                                 {
                                     m_Owner.SetFooterText("Reading sensor clock");
-                                    if (m_Owner.ModbusComm.FH950SensorModbusMaster.ReadTime((ushort)m_Owner.ModbusAddress, Registers.ControllerTime, false, ref sensorDateTime) == ModbusErrors.ModbusErrorCodes.NoError)
+                                    if (m_Owner.ModbusComm.FH950SensorModbusMaster.ReadTime(m_Owner.ModbusAddress, Registers.ControllerTime, false, ref sensorDateTime) == ModbusErrors.ModbusErrorCodes.NoError)
                                     {
                                         m_SysInfo.InstrumentTime = sensorDateTime;
                                         displayData = true;

@@ -306,8 +306,8 @@ namespace FH950_Sensor.SystemInfo
                 {
                     try
                     {
-                        err = ((ModbusGarlaviaMaster)m_Owner.ModbusComm.FH950SensorModbusMaster).WriteTime(
-                                (ushort)m_Owner.ModbusAddress,
+                        err = m_Owner.ModbusComm.FH950SensorModbusMaster.WriteTime(
+                                m_Owner.ModbusAddress,
                                 Registers.ControllerTime,
                                 false,
                                 writeTime);
@@ -353,8 +353,8 @@ namespace FH950_Sensor.SystemInfo
             // first be enabled first.
             lock (this.m_Owner.ModbusCommLock)
             {
-                err = ((ModbusGarlaviaMaster)m_Owner.ModbusComm.FH950SensorModbusMaster).RunProgramSequence(
-                        (ushort)m_Owner.ModbusAddress,
+                err = m_Owner.ModbusComm.FH950SensorModbusMaster.RunProgramSequence(
+                        m_Owner.ModbusAddress,
                         ProgramSequenceCodes.EnableSerialNumberWrites.Code,
                         0,
                         5000,
@@ -372,24 +372,24 @@ namespace FH950_Sensor.SystemInfo
                     // Type of sensor register.
                     if (err == ModbusErrors.ModbusErrorCodes.NoError)
                     {
-                        err = ((ModbusMaster)m_Owner.ModbusComm.FH950SensorModbusMaster).WriteUInt8(
-                                (ushort)m_Owner.ModbusAddress,
-                                (ushort)40026,
+                        err = m_Owner.ModbusComm.FH950SensorModbusMaster.WriteUInt8(
+                                m_Owner.ModbusAddress,
+                                40026,
                                 modelNumber);
                     }
 
                     // Rotation direction register.
                     if (err == ModbusErrors.ModbusErrorCodes.NoError)
                     {
-                        err = ((ModbusMaster)m_Owner.ModbusComm.FH950SensorModbusMaster).WriteUInt8(
-                                (ushort)m_Owner.ModbusAddress,
-                                (ushort)40049,
+                        err = m_Owner.ModbusComm.FH950SensorModbusMaster.WriteUInt8(
+                                m_Owner.ModbusAddress,
+                                40049,
                                 (byte)(reversedCoil ? 0x01 : 0x00));
                     }
 
                     // Done with serial number writes.
-                    ((ModbusGarlaviaMaster)m_Owner.ModbusComm.FH950SensorModbusMaster).RunProgramSequence(
-                            (ushort)m_Owner.ModbusAddress,
+                    m_Owner.ModbusComm.FH950SensorModbusMaster.RunProgramSequence(
+                            m_Owner.ModbusAddress,
                             ProgramSequenceCodes.DisableSerialNumberWrites.Code,
                             0,
                             5000,
@@ -420,12 +420,12 @@ namespace FH950_Sensor.SystemInfo
                 return ModbusErrors.ModbusErrorCodes._7_LengthIsWrong;
             }
 
-            ushort[] buffer = new ushort[(int)Registers.SerialNumberRegisterCount];
+            ushort[] buffer = new ushort[Registers.SerialNumberRegisterCount];
             buffer[0] = (ushort)(System.Convert.ToUInt16(serial.Substring(2, 2), 16) | System.Convert.ToUInt16(serial.Substring(0, 2), 16) << 8);
             buffer[1] = (ushort)(System.Convert.ToUInt16(serial.Substring(6, 2), 16) | System.Convert.ToUInt16(serial.Substring(4, 2), 16) << 8);
             buffer[2] = (ushort)(System.Convert.ToUInt16(serial.Substring(10, 2), 16) | System.Convert.ToUInt16(serial.Substring(8, 2), 16) << 8);
-            return ((ModbusMaster)this.m_Owner.ModbusComm.FH950SensorModbusMaster).PresetMultipleRegisters(
-                    (ushort)this.m_Owner.ModbusAddress,
+            return this.m_Owner.ModbusComm.FH950SensorModbusMaster.PresetMultipleRegisters(
+                    this.m_Owner.ModbusAddress,
                     Registers.SerialNumber,
                     Registers.SerialNumberRegisterCount,
                     buffer);
