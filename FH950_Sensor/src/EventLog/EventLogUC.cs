@@ -108,8 +108,7 @@ namespace FH950_Sensor.EventLog
 
             if (InvokeRequired)
             {
-                object[] objs = { successful };
-                BeginInvoke(new EraseEventsResultCallback(EraseEventsResult), objs);
+                BeginInvoke(new EraseEventsResultCallback(EraseEventsResult), successful);
                 return;
             }
 
@@ -257,8 +256,6 @@ namespace FH950_Sensor.EventLog
             StateObj res = new StateObj();
             Stream recvStream = new MemoryStream();
 
-            res.errCode = (ModbusErrors.ModbusErrorCodes) 0xFFFF;
-
             lock (m_Owner.ModbusCommLock)
             {
                 res.errCode = m_Owner.ModbusComm.FH950SensorModbusMaster.ReadFile(m_Owner.ModbusAddress, FileID.EventLog, false, ref recvStream);
@@ -273,8 +270,7 @@ namespace FH950_Sensor.EventLog
         {
             if (InvokeRequired)
             {
-                object[] objs = { sender, XferState, curBytes, maxBytes };
-                BeginInvoke(new UpdateXferProgressCallback(OnXferProgress), objs);
+                BeginInvoke(new UpdateXferProgressCallback(OnXferProgress), sender, XferState, curBytes, maxBytes);
                 return;
             }
 
@@ -298,8 +294,7 @@ namespace FH950_Sensor.EventLog
 
             if (InvokeRequired)
             {
-                object[] objs = { result };
-                BeginInvoke(new ResultCallback(XferResult), objs);
+                BeginInvoke(new ResultCallback(XferResult), result);
                 return;
             }
 

@@ -264,8 +264,7 @@ namespace FH950_Sensor.FirmwareUpdate
         {
             if (this.InvokeRequired)
             {
-                object[] args = new object[] { sender, XferState, curBytes, maxBytes };
-                BeginInvoke(new UpdateXferProgressCallback(OnXferProgress), args);
+                BeginInvoke(new UpdateXferProgressCallback(OnXferProgress), sender, XferState, curBytes, maxBytes);
                 return;
             }
             switch (XferState)
@@ -311,8 +310,7 @@ namespace FH950_Sensor.FirmwareUpdate
             }
             if (this.InvokeRequired)
             {
-                object[] args = new object[] { errCode };
-                BeginInvoke(new ResultCallback(XferResult), args);
+                BeginInvoke(new ResultCallback(XferResult), errCode);
                 return;
             }
             XferResult(errCode);
@@ -407,8 +405,7 @@ namespace FH950_Sensor.FirmwareUpdate
             Modbus.ModbusErrors.ModbusErrorCodes errCode = dlgt.EndInvoke(ar);
             if (this.InvokeRequired)
             {
-                object[] args = new object[] { errCode };
-                BeginInvoke(new ResultCallback(CheckFirmVerResult), args);
+                BeginInvoke(new ResultCallback(CheckFirmVerResult), errCode);
                 return;
             }
             CheckFirmVerResult(errCode);

@@ -125,15 +125,13 @@ namespace FH950_Sensor.Programming
         {
             FH950ProgramSettings pSettings = new FH950ProgramSettings();
 
-            FreqObj freqObj = null;
-            freqObj = this.cbLineFrequency.SelectedItem as FreqObj;
+            FreqObj freqObj = this.cbLineFrequency.SelectedItem as FreqObj;
             if (freqObj != null)
             {
                 pSettings.LineFrequency = freqObj.ID;
             }
 
-            MedianFilterSizeObj obj = null;
-            obj = this.cbMedianFilter.SelectedItem as MedianFilterSizeObj;
+            MedianFilterSizeObj obj = this.cbMedianFilter.SelectedItem as MedianFilterSizeObj;
             if (obj != null)
             {
                 pSettings.MedianFilterSize = obj.FilterSize;

@@ -130,7 +130,7 @@ namespace FH950_Sensor.SystemInfo
                                             m_SysInfo.ModelNumber = modelNumber;
                                             m_SysInfo.FirmwareVersion = arData[0]/100.0f;
                                             m_SysInfo.BootVersion = arData[1]/100.0f;
-                                            m_SysInfo.ReversedCoil = revCoil == 0 ? false : true;
+                                            m_SysInfo.ReversedCoil = revCoil != 0;
                                             firstRead = false;
                                         }
                                     }

@@ -144,9 +144,7 @@ namespace FH950_Sensor.SystemInfo
             if (this.InvokeRequired)
             {
                 SysInfoPollThread.SystemInfoEventHandler eh = this.SystemInfoEvent;
-                object[] args = new object[1];
-                args[0] = sysInfo;
-                this.BeginInvoke(eh, args);
+                this.BeginInvoke(eh, sysInfo);
                 return;
             }
 
@@ -345,7 +343,7 @@ namespace FH950_Sensor.SystemInfo
         /// written, then it returns ModbusErrorCodes.UnknownErrorCode (15).</returns>
         private ModbusErrors.ModbusErrorCodes WriteSettings(string serial, byte modelNumber, bool reversedCoil)
         {
-            ModbusErrors.ModbusErrorCodes err = (ModbusErrors.ModbusErrorCodes)0xFFFF;
+            ModbusErrors.ModbusErrorCodes err;
             ushort progResult;
 
             // Because writing the serial number is a two-step process, the serial number write register

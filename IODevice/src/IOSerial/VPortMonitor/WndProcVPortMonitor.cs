@@ -255,9 +255,6 @@ namespace IODevice.IOSerial.VPortMonitor
                             spDevInfoData.cbSize = (uint)System.Runtime.InteropServices.Marshal.SizeOf(spDevInfoData);
                             if (Win32Imports.SetupDiEnumDeviceInfo(setupSetPortsClasses, nIndex++, ref spDevInfoData) == 0)
                             {
-
-                                uint lastError = Win32Imports.GetLastWin32Error();
-                                String msg = Win32Imports.GetWin32ErrorText(lastError);
                                 break;
                             }
 
