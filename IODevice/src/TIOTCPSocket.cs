@@ -73,9 +73,9 @@ namespace IODevice
         private void DoCommEvent(CommEventType cType, int bytes, byte[] data)
         {
             StringBuilder sb = new StringBuilder();
-            int i = (bytes < data.Length) ? bytes : data.Length;
-            for (int t = 0; t < i; ++t)
-                sb.Append(data[t].ToString("X2"));
+            int iNumBytes = (bytes < data.Length) ? bytes : data.Length;
+            for (int i = 0; i < iNumBytes; ++i)
+                sb.Append(data[i].ToString("X2"));
 
             DoCommEvent(cType, bytes, sb.ToString());
         }
@@ -319,7 +319,7 @@ namespace IODevice
                     }
                     catch { }
                 }
-                while ((val != (char)delim) && (timeOut > Environment.TickCount));
+                while ((val != delim) && (timeOut > Environment.TickCount));
 
                 if (uiRes > 0)
                 {

@@ -45,16 +45,16 @@ namespace FH950_Sensor.FirmwareUpdate
             private string FlashVerFromFilename(string sFilename)
             {
                 string sRetVal = "?";
-                string sTemp = Path.GetFileName(sFilename);
+                string sName = Path.GetFileName(sFilename);
 
-                int index = sTemp.IndexOf("_V");
+                int index = sName.IndexOf("_V");
                 if (index >= 0)     // found, so remove the leading chars
                 {
-                    sTemp = sTemp.Substring(index + 2);
-                    if ((index = sTemp.IndexOf('.')) > 0)
-                        sTemp = sTemp.Remove(index);
+                    sName = sName.Substring(index + 2);
+                    if ((index = sName.IndexOf('.')) > 0)
+                        sName = sName.Remove(index);
 
-                    sRetVal = sTemp.Replace('_', '.');
+                    sRetVal = sName.Replace('_', '.');
                 }
 
                 return sRetVal;

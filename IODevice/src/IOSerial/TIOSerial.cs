@@ -312,7 +312,7 @@ namespace IODevice.IOSerial
         /// </summary>
         private void DoCommEvent(CommEventType cType, int bytes, byte[] data)
         {
-            System.Text.StringBuilder sTemp = new System.Text.StringBuilder();
+            System.Text.StringBuilder sHex = new System.Text.StringBuilder();
             int iNumBytes = data.Length;
 
             // Limit the number of bytes converted
@@ -320,10 +320,10 @@ namespace IODevice.IOSerial
 
             for (int i = 0; i < iNumBytes; i++)
             {
-                sTemp.Append(data[i].ToString("X2"));
+                sHex.Append(data[i].ToString("X2"));
             }
 
-            DoCommEvent(cType, bytes, sTemp.ToString());
+            DoCommEvent(cType, bytes, sHex.ToString());
         }
 
         /// <param name="bPurgeRX">
@@ -647,7 +647,7 @@ namespace IODevice.IOSerial
             Byte c = 0;
             // Same loop as the string version, collecting raw bytes. On an open port that yields
             // nothing, data becomes an empty array rather than null.
-            List<Byte> local = new List<Byte>();
+            List<Byte> value = new List<Byte>();
 
             int iRetries = 0;
             do
@@ -657,7 +657,7 @@ namespace IODevice.IOSerial
                     do
                     {
                         c = _SerialPort.ReadByte();
-                        local.Add(c);
+                        value.Add(c);
                         ReturnBytes++;
                     } while ((_SerialPort.Connected) && (c != delim));
                     break;
@@ -675,7 +675,7 @@ namespace IODevice.IOSerial
 
             _BytesRX += ReturnBytes;
 
-            data = local.ToArray();
+            data = value.ToArray();
 
             DoCommEvent(CommEventType.Receive, (int)ReturnBytes, data);
 

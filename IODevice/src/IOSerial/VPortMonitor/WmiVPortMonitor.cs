@@ -204,7 +204,6 @@ namespace IODevice.IOSerial.VPortMonitor
         {
             List<PortInfo> list = new List<PortInfo>();
 
-            // Step 1: retrieve using WMI
             List<String> usedPortList = new List<string>(SerialPort.GetPortNames());
             try
             {

@@ -133,13 +133,13 @@ namespace IODevice.IOSerial.VPortMonitor
             {
                 // IndexOf finds the ?\ marker and + 2 skips past it.
                 String DevClass = Tokens[0].Substring(Tokens[0].IndexOf(@"?\") + 2);
-                String DevVid = Tokens[1];
-                String DevPid = Tokens[2];
+                String DevVidPid = Tokens[1];
+                String DevInstance = Tokens[2];
 
                 String Description = String.Empty;
                 String PortName = String.Empty;
 
-                String DevRegistry = @"SYSTEM\CurrentControlSet\Enum\" + DevClass + @"\" + DevVid + @"\" + DevPid;
+                String DevRegistry = @"SYSTEM\CurrentControlSet\Enum\" + DevClass + @"\" + DevVidPid + @"\" + DevInstance;
                 using (RegistryKey DevKey = Registry.LocalMachine.OpenSubKey(DevRegistry))
                 {
                     Object data = DevKey?.GetValue("DeviceDesc");

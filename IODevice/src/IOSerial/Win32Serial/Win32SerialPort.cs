@@ -323,21 +323,21 @@ namespace IODevice.IOSerial.Win32Serial
 
             // The RX and TX flag pairs combine, each aborting pending operations and clearing its
             // buffer. With both arguments false, PurgeComm is not called.
-            UInt32 config = 0;
+            UInt32 flags = 0;
             if (bPurgeRX)
             {
-                config |= (uint)(PurgeComDefs.PURGE_RXABORT | PurgeComDefs.PURGE_RXCLEAR);
+                flags |= (uint)(PurgeComDefs.PURGE_RXABORT | PurgeComDefs.PURGE_RXCLEAR);
             }
 
             if (bPurgeTX)
             {
-                config |= (uint)(PurgeComDefs.PURGE_TXABORT | PurgeComDefs.PURGE_TXCLEAR);
+                flags |= (uint)(PurgeComDefs.PURGE_TXABORT | PurgeComDefs.PURGE_TXCLEAR);
             }
 
-            if (config != 0)
+            if (flags != 0)
             {
                 // Now try to perform the purge.
-                bool bValue = Win32Imports.PurgeComm(_PortHandle, config);
+                Win32Imports.PurgeComm(_PortHandle, flags);
             }
         }
 
@@ -377,15 +377,15 @@ namespace IODevice.IOSerial.Win32Serial
             if (!Connected)
                 throw new System.InvalidOperationException("Port not open");
 
-            UInt32 Read;
+            UInt32 BytesRead;
             // data must hold at least uiBytes bytes, since ReadFile fills it from index 0. A
             // failed call returns 0.
-            if (!Win32Imports.ReadFile(_PortHandle, data, uiBytes, out Read, IntPtr.Zero))
+            if (!Win32Imports.ReadFile(_PortHandle, data, uiBytes, out BytesRead, IntPtr.Zero))
             {
-                Read = 0;
+                BytesRead = 0;
             }
 
-            return Read;
+            return BytesRead;
         }
 
         #endregion
