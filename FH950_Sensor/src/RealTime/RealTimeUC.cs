@@ -831,7 +831,7 @@ namespace FH950_Sensor.RealTime
             {
                 case (eFilterMode.FixedPointAverage):
                     m_AvgQueue.Enqueue(data);
-                    lblFixedPointProg.Text = m_AvgQueue.Count.ToString(); ;
+                    lblFixedPointProg.Text = m_AvgQueue.Count.ToString();
                     pbFixedPointProg.Value = m_AvgQueue.Count;
                     if (m_AvgQueue.Count >= AverageCount)
                     {

@@ -224,7 +224,7 @@ namespace FH950_Sensor.SystemInfo
 
             // Check to make sure a valid model code and reverse coil codes are selected.
             int model = this.cbModelNumber.SelectedIndex;
-            if (model < 0 || model > 1)
+            if (model < Model_VelocityOnly || model > Model_VelocityAndLevel)
             {
                 MessageBox.Show("Model number must be selected.", "Write System Info");
                 return;
