@@ -23,10 +23,12 @@ namespace FH950.Tests.Gui
         private readonly List<string> m_Messages = new List<string>();
         private Form m_LastAnswered;
         private int m_LastAnsweredTick;
+        private readonly List<Form> m_Clicking = new List<Form>();
+        private string m_ConnectAddress;
 
         public frmMain Main { get; private set; }
 
-        /// <summary>Addresses the Connect dialog is given, one per OK; then 247.</summary>
+        /// <summary>Addresses the Connect dialog is given, the next after each message box; then 247.</summary>
         public Queue<string> ConnectAddresses { get; private set; }
 
         public string SaveAsPath { get; set; }
@@ -140,15 +142,18 @@ namespace FH950.Tests.Gui
         private void AnswerDialogs()
         {
             Form top = Application.OpenForms.Cast<Form>().LastOrDefault(f => f != Main && f.Visible);
-            if (top == null || (top == m_LastAnswered && Environment.TickCount - m_LastAnsweredTick < 1000))
+            if (top == null || m_Clicking.Contains(top) || (top == m_LastAnswered && Environment.TickCount - m_LastAnsweredTick < 1000))
                 return;
             m_LastAnswered = top;
             m_LastAnsweredTick = Environment.TickCount;
 
             if (top is ConnectDlg)
             {
+                // The last address again if its OK was lost, the next after a message box.
+                if (m_ConnectAddress == null)
+                    m_ConnectAddress = ConnectAddresses.Count > 0 ? ConnectAddresses.Dequeue() : "247";
                 Field<ComboBox>(top, "cbPorts").SelectedItem = Device;
-                Field<TextBox>(top, "tbModbusAddr").Text = ConnectAddresses.Count > 0 ? ConnectAddresses.Dequeue() : "247";
+                Field<TextBox>(top, "tbModbusAddr").Text = m_ConnectAddress;
                 ClickLater(top, "OK");
             }
             else if (top.GetType().Name == "MessageBoxForm")
@@ -157,6 +162,7 @@ namespace FH950.Tests.Gui
                     .Where(f => f.FieldType == typeof(string)).Select(f => (string)f.GetValue(top)).FirstOrDefault(t => t != null && t != top.Text);
                 lock (m_Messages)
                     m_Messages.Add(top.Text + ": " + text);
+                m_ConnectAddress = null;
                 ClickLater(top, top.Controls.OfType<Button>().Any(b => b.Text == "Yes") ? "Yes" : "OK");
             }
             else if (top.Controls.OfType<Button>().Any(b => b.Text == "Save"))
@@ -172,10 +178,19 @@ namespace FH950.Tests.Gui
             }
         }
 
-        private static void ClickLater(Form form, string text)
+        /// <summary>
+        /// Clicks once the answer is set; the form is not answered again while its click runs,
+        /// e.g. behind the message box that the click opened.
+        /// </summary>
+        private void ClickLater(Form form, string text)
         {
             Button button = form.Controls.OfType<Button>().First(b => b.Text == text);
-            form.BeginInvoke(new Action(button.PerformClick));
+            form.BeginInvoke(new Action(() =>
+            {
+                m_Clicking.Add(form);
+                button.PerformClick();
+                m_Clicking.Remove(form);
+            }));
         }
 
         #endregion
