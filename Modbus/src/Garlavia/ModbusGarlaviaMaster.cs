@@ -51,6 +51,17 @@ namespace Modbus.Garlavia
         /// </summary>
         public static readonly DateTime ClockEpoch = new DateTime(2000, 1, 1);
 
+        /// <summary>
+        /// The checksum of the event log and calibration files: the sum of count bytes from offset.
+        /// </summary>
+        internal static ushort Checksum(byte[] data, int offset, int count)
+        {
+            ushort sum = 0;
+            for (int i = 0; i < count; i++)
+                sum += data[offset + i];
+            return sum;
+        }
+
         private const byte FileReferenceType = 6;
 
         public event XferProgressEventHandler OnXferProgressEvent;

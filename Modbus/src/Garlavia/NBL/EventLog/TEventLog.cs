@@ -101,10 +101,7 @@ namespace Modbus.Garlavia.NBL.EventLog
             int offset = 0;
             for (; offset + RecordSize <= length; offset += RecordSize)
             {
-                ushort sum = 0;
-                for (int i = 0; i < RecordSize - 2; i++)
-                    sum += data[offset + i];
-                if (sum != BitConverter.ToUInt16(data, offset + 14))
+                if (ModbusGarlaviaMaster.Checksum(data, offset, RecordSize - 2) != BitConverter.ToUInt16(data, offset + 14))
                 {
                     m_ErrorOffsets.Add(offset);
                     continue;

@@ -50,10 +50,7 @@ namespace Modbus.Garlavia.FH950.Sensor.Calibration
             int points = BitConverter.ToUInt16(data, 32);
             if (data.Length != FixedSize + points * 8 + 2)
                 throw new InvalidDataException("Calibration file length does not match its table");
-            ushort sum = 0;
-            for (int i = 0; i < data.Length - 2; i++)
-                sum += data[i];
-            if (sum != BitConverter.ToUInt16(data, data.Length - 2))
+            if (ModbusGarlaviaMaster.Checksum(data, 0, data.Length - 2) != BitConverter.ToUInt16(data, data.Length - 2))
                 throw new InvalidDataException("Calibration file checksum error");
 
             FH950SensorCalFile cal = new FH950SensorCalFile();
